@@ -1,0 +1,10 @@
+using Com.Ixnotec.Ai.TalkEasy.Models;
+using Com.Ixnotec.Ai.TalkEasy.Services;
+using Com.Ixnotec.Ai.TalkEasy.ViewModels;
+
+namespace Com.Ixnotec.Ai.TalkEasy.Views;
+
+[NavigationPagePresentation]
+public partial class BookListPage : BasePage<BookListViewModel>
+{
+}
