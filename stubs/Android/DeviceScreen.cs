@@ -53,3 +53,12 @@ public class Dialog
     /// <summary>Answers with the tapped button's index; the dialog then leaves the screen.</summary>
     public Action<int> Answer { get; init; }
 }
+
+public static partial class DeviceScreenFiles
+{
+    /// <summary>The speaker: everything played (AudioTrack PCM, MediaElement media) is appended here.</summary>
+    public static string SpeakerFile => Path.Combine(DeviceScreen.OutputFolder, "speaker.pcm");
+
+    /// <summary>The gallery folder where saved photos land.</summary>
+    public static string GalleryFolder => Path.Combine(DeviceScreen.OutputFolder, "gallery");
+}

@@ -6,7 +6,6 @@ using Plugin.InAppBilling;
 using SQLite;
 using Com.Ixnotec.SmartDialog.Student.Core;
 using Com.Ixnotec.SmartDialog.Student.Models;
-using Com.Ixnotec.SmartDialog.Student.Resources.Localizations;
 using Com.Ixnotec.SmartDialog.Student.Services;
 using Com.Ixnotec.SmartDialog.Student.Utils;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
@@ -61,6 +60,7 @@ namespace Com.Ixnotec.SmartDialog.Student
             ReleaseLastPage();
             LoginInfo.Current = null;
             var loginPage = AppService.GetPage<LoginPage>();
+            loginPage.ViewModel = AppService.GetViewModel<LoginViewModel>();
             loginPage.SetLoadingState(loadingState);
             MainPage = new NavigationPage(loginPage);
             Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.NavigationPage.EnableTranslucentNavigationBar((MainPage as NavigationPage).On<Microsoft.Maui.Controls.PlatformConfiguration.iOS>());
@@ -74,6 +74,7 @@ namespace Com.Ixnotec.SmartDialog.Student
         {
             ReleaseLastPage();
             var bookListPage = AppService.GetPage<BookListPage>();
+            bookListPage.ViewModel = AppService.GetViewModel<BookListViewModel>();
             MainPage = new NavigationPage(bookListPage);
             Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.NavigationPage.EnableTranslucentNavigationBar((MainPage as NavigationPage).On<Microsoft.Maui.Controls.PlatformConfiguration.iOS>());
             ((IViewModel)bookListPage.ViewModel)?.Initialize();

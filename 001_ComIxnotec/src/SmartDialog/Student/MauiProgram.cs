@@ -1,6 +1,8 @@
+#if ANDROID
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views.InputMethods;
+#endif
 using CommunityToolkit.Maui;
 using NativeMedia;
 using Plugin.InAppBilling;
@@ -13,7 +15,6 @@ using Com.Ixnotec.SmartDialog.Student.Core;
 using Com.Ixnotec.SmartDialog.Student.Effects;
 using Com.Ixnotec.SmartDialog.Student.Models;
 using Com.Ixnotec.SmartDialog.Student.Platforms.Handlers;
-using Com.Ixnotec.SmartDialog.Student.Resources.Localizations;
 using Com.Ixnotec.SmartDialog.Student.Services;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
 using Com.Ixnotec.SmartDialog.Student.Views;
@@ -64,6 +65,10 @@ public static class MauiProgram
                  handlers.AddHandler(typeof(AutoFontSizeLabel), typeof(AutoFontSizeLabelHandler));
              });
 
+        RegisterServices(builder.Services);
+        RegisterPages(builder.Services);
+
+#if ANDROID
         // These mappings apply to every Entry, Editor and Picker in the app, not only those that
         // opt in.
         Microsoft.Maui.Handlers.EntryHandler.Mapper.AppendToMapping("Borderless", (handler, view) =>
@@ -93,7 +98,58 @@ public static class MauiProgram
             gradientDrawable.SetStroke(0, Android.Graphics.Color.Transparent);
             handler.PlatformView.Background = gradientDrawable;
         });
+#endif
 
-        return builder.Build();
+        var app = builder.Build();
+        var navigationService = app.Services.GetRequiredService<INavigationService>();
+        foreach (var pair in pagePairs)
+        {
+            pair(navigationService);
+        }
+        return app;
+    }
+
+    /// <summary>
+    /// 服务(单例)
+    /// </summary>
+    private static void RegisterServices(IServiceCollection services)
+    {
+        services.AddSingleton<INavigationService, NavigationService>();
+        services.AddSingleton<IAlertService, AlertService>();
+        services.AddSingleton<IToastService, ToastService>();
+        services.AddSingleton<IRestApiService, RestApiService>();
+        services.AddSingleton<ILocalFileService, LocalFileService>();
+        services.AddSingleton<IDatabaseService, DatabaseService>();
+        services.AddSingleton<IFileDownloadService, FileDownloadService>();
+        services.AddSingleton<IMessengerService, MessengerService>();
+        services.AddSingleton<IPermissionService, PermissionService>();
+        services.AddSingleton<IPhoneNumberAuth, PhoneNumberAuth>();
+        services.AddSingleton<IPaymentService, PaymentService>();
+        services.AddSingleton<IPcmAudioPlayer, PcmAudioPlayer>();
+        services.AddSingleton<INuiSttService, NuiSttService>();
+        services.AddSingleton<INuiTtsService, NuiTtsService>();
+        services.AddSingleton<IUpdateManager, UpdateManager>();
+    }
+
+    /// <summary>
+    /// 页面和视图模型(每次新建), 并绑定页面与视图模型
+    /// </summary>
+    private static void RegisterPages(IServiceCollection services)
+    {
+        pagePairs.Clear();
+        RegisterPageAndViewModel<LoginPage, LoginViewModel>(services);
+        RegisterPageAndViewModel<BookListPage, BookListViewModel>(services);
+        RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
+    }
+
+    private static readonly List<Action<INavigationService>> pagePairs = new();
+
+    private static void RegisterPageAndViewModel<TView, TViewModel>(IServiceCollection services)
+        where TView : class, IBindableView
+        where TViewModel : class, IViewModel
+    {
+        services.AddTransient<TView>();
+        services.AddTransient<TViewModel>();
+        pagePairs.Add(navigationService => navigationService.RegisterPageAndViewModel<TView, TViewModel>());
     }
 }

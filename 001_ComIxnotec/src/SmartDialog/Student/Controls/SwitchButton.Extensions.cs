@@ -1,11 +1,12 @@
 namespace Com.Ixnotec.SmartDialog.Student.Controls
 {
     /// <summary>
-    /// Shape choices for an avatar view: rectangle or ellipse.
+    /// Shape choices for an avatar view: rectangle, ellipse or rounded square.
     /// </summary>
     public enum AvatarViewShape
     {
         Rectangle,
         Ellipse,
+        RoundedSquare,
     }
 }

@@ -11,13 +11,13 @@ namespace Com.Ixnotec.SmartDialog.Student.Core
     {
         void Init(string? token = null);
 
-        RestApiRequestResult<T> Get<T>(string apiUrl, Dictionary<string, string> param, Dictionary<string, string>? urlSegment = null);
+        RestApiRequestResult<T> Get<T>(string apiUrl, Dictionary<string, string> param = null, Dictionary<string, string>? urlSegment = null);
 
-        RestApiRequestResult<T> Post<T>(string apiUrl, Dictionary<string, string> param, Dictionary<string, string>? urlSegment = null);
+        RestApiRequestResult<T> Post<T>(string apiUrl, Dictionary<string, string> param = null, Dictionary<string, string>? urlSegment = null);
 
-        Task<RestApiRequestResult<T>> GetAsync<T>(string apiUrl, Dictionary<string, string> param, Dictionary<string, string>? urlSegment = null);
+        Task<RestApiRequestResult<T>> GetAsync<T>(string apiUrl, Dictionary<string, string> param = null, Dictionary<string, string>? urlSegment = null);
 
-        Task<RestApiRequestResult<T>> PostAsync<T>(string apiUrl, Dictionary<string, string> param, Dictionary<string, string>? urlSegment = null);
+        Task<RestApiRequestResult<T>> PostAsync<T>(string apiUrl, Dictionary<string, string> param = null, Dictionary<string, string>? urlSegment = null);
 
         Task<RestApiRequestResult<T>> PostFormAsync<T>(string urlSegment, List<HttpFormItem> param, CancellationToken cancellation = default);
     }

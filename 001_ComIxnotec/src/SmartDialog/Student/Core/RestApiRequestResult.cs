@@ -17,6 +17,6 @@ namespace Com.Ixnotec.SmartDialog.Student.Core
     public T Data { get; set; }
 
     [JsonIgnore]
-    public bool Success => Code >= RequestResultCode.OK && Code <= RequestResultCode.OK_NOCONTENT;
+    public bool Success => Code >= RequestResultCode.OK && Code <= RequestResultCode.NoContent;
   }
 }

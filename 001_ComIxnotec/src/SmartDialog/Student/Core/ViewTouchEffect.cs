@@ -1,9 +1,11 @@
 using System.Linq;
+#if ANDROID
 using Android.Views;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Controls.Platform;
 using AndroidView = Android.Views.View;
+#endif
 
 namespace Com.Ixnotec.SmartDialog.Student.Core
 {
@@ -16,6 +18,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Core
 
   public class ViewTouchPlatformEffect : Microsoft.Maui.Controls.Platform.PlatformEffect
   {
+#if ANDROID
     protected override void OnAttached()
     {
       // Control is null for layouts, so the container view receives touches instead.
@@ -74,5 +77,11 @@ namespace Com.Ixnotec.SmartDialog.Student.Core
           break;
       }
     }
-  }
+  #else
+    // Without native views (this build), touches reach ITouchAction from the host directly.
+    protected override void OnAttached() { }
+
+    protected override void OnDetached() { }
+#endif
+}
 }

@@ -3,7 +3,7 @@ using Android.Media;
 using Android.OS;
 using Android.Runtime;
 using Com.Alibaba.Idst.Nui;
-using Com.Alibaba.Idst.Nui.Constants;
+using static Com.Alibaba.Idst.Nui.Constants;
 using Com.Ixnotec.SmartDialog.Student.Core;
 using Java.IO;
 using Java.Lang;
@@ -223,7 +223,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
             }
 
             completionSource = new TaskCompletionSource<NuiResult>();
-            int ret = nui_instance.StartDialog(Constants.VadMode.TypeP2t, parameters);
+            int ret = nui_instance.StartDialog(Com.Alibaba.Idst.Nui.Constants.VadMode.TypeP2t, parameters);
             if (ret > 10000)
             {
                 completionSource?.SetResult(new NuiResult { ErrorCode = ret, ResultData = "start" });

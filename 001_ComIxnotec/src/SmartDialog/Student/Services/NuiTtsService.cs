@@ -1,7 +1,7 @@
 using Android.OS;
 using Android.Runtime;
 using Com.Alibaba.Idst.Nui;
-using Com.Alibaba.Idst.Nui.Constants;
+using static Com.Alibaba.Idst.Nui.Constants;
 using Com.Ixnotec.SmartDialog.Student.Core;
 using Java.IO;
 using Java.Lang;
@@ -17,7 +17,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Services;
 public class NuiTtsService : Java.Lang.Object, INuiTtsService, INativeTtsCallback
 {
     private bool inited = false;
-    private NativeNui nui_tts_instance = new NativeNui(Constants.ModeType.ModeTts);
+    private NativeNui nui_tts_instance = new NativeNui(Com.Alibaba.Idst.Nui.Constants.ModeType.ModeTts);
     private TaskCompletionSource<NuiResult> completionSource;
     private string outputFilePath = null;
     private OutputStream output_file = null;

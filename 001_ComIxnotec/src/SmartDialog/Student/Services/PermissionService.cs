@@ -11,6 +11,7 @@ public class PermissionService : IPermissionService
     /// </summary>
     public async Task<bool> CheckAndRequestPermission<T>(string message, int delayAfterGranted = 0) where T : Permissions.BasePermission, new()
     {
+#if ANDROID
         var status = await Permissions.CheckStatusAsync<T>();
         if (status != PermissionStatus.Granted)
         {
@@ -29,7 +30,8 @@ public class PermissionService : IPermissionService
                 await Task.Delay(delayAfterGranted);
             }
         }
-
+#endif
+        // Without a system permission prompt (this build's host), the permission counts as granted.
         return true;
     }
 }

@@ -116,16 +116,20 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
             internal static string Faq => GetPublicUrl("doc/faq");
             internal static string LevelHelp => GetPublicUrl("doc/level_help");
 
+            /// <summary>
+            /// 服务地址: 环境变量 API_BASE_URL, 默认为正式服务
+            /// </summary>
+            private static string ApiBase => Environment.GetEnvironmentVariable("API_BASE_URL") is { Length: > 0 } url ? url : "https://service.example/api/";
+
             private static string GetPublicUrl(string api, string query = "")
             {
-                return $"https://{DOMAIN}/{api}.htm{query}";
+                // Public pages are on the same host as the API.
+                return $"{new Uri(new Uri(ApiBase), "/")}{api}.htm{query}";
             }
 
             public static string GetApiUrl(string api)
             {
-                // Host is written literally here rather than built from DOMAIN, so changing DOMAIN
-                // does not move API URLs.
-                return "https://service.example/api/" + api;
+                return ApiBase + api;
             }
         }
     }

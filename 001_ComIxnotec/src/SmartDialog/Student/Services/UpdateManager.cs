@@ -1,4 +1,5 @@
 using Android.App;
+using Com.Ixnotec.SmartDialog.Student.Core;
 using Android.Content;
 using Android.Database;
 using Android.Net;
@@ -9,6 +10,7 @@ using System;
 using System.Threading.Tasks;
 using Android.Util;
 using Microsoft.Maui.ApplicationModel;
+using Platform = Microsoft.Maui.ApplicationModel.AndroidPlatform;
 
 
 public class UpdateManager : IUpdateManager

@@ -34,3 +34,21 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
         TaskCompletionSource<object> CloseCompletionSource { get; set; }
     }
 }
+
+namespace Com.Ixnotec.SmartDialog.Student.ViewModels
+{
+    /// <summary>
+    /// Takes a parameter when opened and gives a result when closed.
+    /// </summary>
+    public interface IViewModel<in TParameter, TResult> : IViewModel<TParameter>, IViewModelResult<TResult>
+    {
+    }
+
+    /// <summary>
+    /// View model of a popup; the popup sets RequestClose so the view model can close it.
+    /// </summary>
+    public interface IPopupViewModel : IViewModel
+    {
+        Func<Task<bool>> RequestClose { get; set; }
+    }
+}

@@ -6,12 +6,10 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Com.Ixnotec.SmartDialog.Student.Core;
 using Com.Ixnotec.SmartDialog.Student.Models;
-using Com.Ixnotec.SmartDialog.Student.Models.ObjectServices;
 using Com.Ixnotec.SmartDialog.Student.Services;
 using Com.Ixnotec.SmartDialog.Student.Utils;
 using Microsoft.Maui.ApplicationModel;
 using NativeMedia;
-using Com.Ixnotec.SmartDialog.Student.Services.RestApi;
 using System;
 
 namespace Com.Ixnotec.SmartDialog.Student.ViewModels

@@ -2,11 +2,9 @@ namespace Com.Ixnotec.SmartDialog.Student.Views;
 
 using CommunityToolkit.Mvvm.Messaging;
 using Com.Ixnotec.SmartDialog.Student.Controls;
-using Com.Ixnotec.SmartDialog.Student.Enums;
 using Com.Ixnotec.SmartDialog.Student.Models;
 using Com.Ixnotec.SmartDialog.Student.Services;
 using Com.Ixnotec.SmartDialog.Student.Utils;
-using Com.Ixnotec.SmartDialog.Student.Utils.Converters;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
 using FFImageLoading;
 using FFImageLoading.Maui;

@@ -1,6 +1,5 @@
 using Com.Ixnotec.SmartDialog.Student.Controls;
 using Com.Ixnotec.SmartDialog.Student.Services;
-using Com.Ixnotec.SmartDialog.Student.ViewCells;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
 using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;

@@ -1,5 +1,3 @@
-using SmallPopup;
-
 using CommunityToolkit.Maui.Core;
 using Com.Ixnotec.SmartDialog.Student.Controls;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;

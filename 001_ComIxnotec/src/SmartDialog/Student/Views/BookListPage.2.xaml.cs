@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Views;
-using Com.Ixnotec.SmartDialog.Student.Config;
 using Com.Ixnotec.SmartDialog.Student.Controls;
 using Com.Ixnotec.SmartDialog.Student.Utils;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;

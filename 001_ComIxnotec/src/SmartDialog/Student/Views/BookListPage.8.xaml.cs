@@ -1,9 +1,7 @@
 using Android.Webkit;
-using Com.Ixnotec.SmartDialog.Student.Common;
 using Com.Ixnotec.SmartDialog.Student.Controls;
 using Com.Ixnotec.SmartDialog.Student.Models;
 using Com.Ixnotec.SmartDialog.Student.Services;
-using Com.Ixnotec.SmartDialog.Student.Services.iface;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
 using CommunityToolkit.Maui.Behaviors;
 using FFImageLoading.Maui;

@@ -4,14 +4,8 @@ using Android.Widget;
 using System.Timers;
 using Com.Ixnotec.SmartDialog.Student.Services;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
-using Com.Ixnotec.SmartDialog.DataService;
-using Com.Ixnotec.SmartDialog.DataService.Models;
 using Com.Ixnotec.SmartDialog.Student.Services;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
-using Com.Ixnotec.SmartDialog.Student.ViewModels.Reports;
-using Com.Ixnotec.SmartDialog.Student.ViewModels.VideoActions;
-using SmartDialog.Api.Client.Constants;
-using SmartDialog.Api.Client.ModelViews;
 using Timer = System.Timers.Timer;
 using TimersElapsedEventArgs = System.Timers.ElapsedEventArgs;
 using TimersElapsedEventHandler = System.Timers.ElapsedEventHandler;
@@ -21,8 +15,6 @@ using StatusBar = Android.Widget.TextView;
 using ShellContent = Microsoft.Maui.Controls.ShellContent;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Controls.Xaml;
-using TronFlix.Controls;
-using Com.Ixnotec.SmartDialogTalkEasy.Helpers;
 using Com.Ixnotec.SmartDialog.Student.Views;
 
 namespace Com.Ixnotec.SmartDialog.Student.Views;
@@ -62,12 +54,28 @@ public partial class LoginPage : BasePage<LoginViewModel>
             entry.Text = null;
     }
 
+    /// <summary>
+    /// 显示或取消加载状态(启动时检查登录态期间显示加载)
+    /// </summary>
+    public void SetLoadingState(bool loading)
+    {
+        if (ViewModel != null)
+            ViewModel.IsLoading = loading;
+    }
+
+    /// <summary>
+    /// 点击登录或发送验证码时收起键盘
+    /// </summary>
+    private void LoginClicked(object? sender, EventArgs e)
+    {
+        _loginPageView.Unfocus();
+    }
+
     private void Phone_Unfocused( object? sender, FocusEventArgs e )
     {
-        // Both login layouts keep their own Account entry; copying Account into both when either
-        // loses focus keeps the number shown the same after switching between password and code
-        // login.
-        _phone1.Text = ViewModel.Account;
-        _phone2.Text = ViewModel.Account;
+        // Both login layouts keep their own Account entry (inside the layout styles, so they have
+        // no page field); both are bound to Account, and the one that loses focus shows it again.
+        if (sender is Entry phone)
+            phone.Text = ViewModel.Account;
     }
 }

@@ -1,13 +1,13 @@
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Maui.Converters;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Com.Ixnotec.Ai.TalkEasy.Utils;
+using Com.Ixnotec.SmartDialog.Student.Utils;
 using Newtonsoft.Json;
 using System;
 using Newtonsoft.Json.Converters;
 using SQLite;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Models
+namespace Com.Ixnotec.SmartDialog.Student.Models
 {
     /// <summary>
     /// AI对话最近列表项

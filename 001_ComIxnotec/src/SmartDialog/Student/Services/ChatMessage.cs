@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Services
+namespace Com.Ixnotec.SmartDialog.Student.Services
 {
     #region DTO
 

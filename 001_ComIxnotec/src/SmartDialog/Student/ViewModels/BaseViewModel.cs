@@ -1,13 +1,13 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Com.Ixnotec.Ai.TalkEasy.Core;
-using Com.Ixnotec.Ai.TalkEasy.Services;
+using Com.Ixnotec.SmartDialog.Student.Core;
+using Com.Ixnotec.SmartDialog.Student.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.ApplicationModel;
 
-namespace Com.Ixnotec.Ai.TalkEasy.ViewModels;
+namespace Com.Ixnotec.SmartDialog.Student.ViewModels;
 
 /// <summary>
 /// 视图模型基类
