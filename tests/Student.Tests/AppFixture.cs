@@ -1,0 +1,80 @@
+using System.Net;
+using System.Net.Sockets;
+using Android.Runtime;
+using Com.Ixnotec.SmartDialog.Student;
+using Microsoft.AspNetCore.Builder;
+using Stubs;
+using Stubs.Server;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Student.Tests;
+
+/// <summary>
+/// The backend stand-in on a free loopback port, and the app started the way Android starts it.
+/// </summary>
+public sealed class AppFixture : IDisposable
+{
+    private readonly WebApplication server;
+    private readonly string folder = Directory.CreateTempSubdirectory("student-tests").FullName;
+
+    public AppFixture()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        server = BackendServer.Start($"http://127.0.0.1:{port}", Path.Combine(folder, "server.json"));
+        Environment.SetEnvironmentVariable("API_BASE_URL", $"http://127.0.0.1:{port}/api/");
+        Environment.SetEnvironmentVariable("APP_DATA_DIR", Path.Combine(folder, "app"));
+        DeviceScreen.OutputFolder = Path.Combine(folder, "device");
+    }
+
+    public Store Store => BackendServer.Store;
+
+    public MainActivity Activity { get; private set; }
+
+    /// <summary>Starts (or restarts) the app: MainApplication.OnCreate, then MainActivity.OnCreate.</summary>
+    public void Launch()
+    {
+        UiThread.Invoke(() =>
+        {
+            new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate();
+            Activity = new MainActivity();
+            Activity.PerformCreate(null);
+        });
+    }
+
+    /// <summary>The page on top: the last modal page, else the navigation page's current page.</summary>
+    public Page CurrentPage
+    {
+        get
+        {
+            var window = Activity.MauiWindow;
+            return window.Navigation.ModalStack.LastOrDefault() ?? (window.Page as NavigationPage)?.CurrentPage ?? window.Page;
+        }
+    }
+
+    /// <summary>Waits until the condition, read on the UI thread, holds.</summary>
+    public void WaitFor(Func<bool> condition, string what, int timeoutMs = 15000) =>
+        Assert.True(UiThread.WaitUntil(condition, timeoutMs), "timed out waiting for " + what);
+
+    public T OnUi<T>(Func<T> read)
+    {
+        T value = default;
+        UiThread.Invoke(() => value = read());
+        return value;
+    }
+
+    public void Dispose()
+    {
+        server.StopAsync().GetAwaiter().GetResult();
+        try { Directory.Delete(folder, true); } catch (IOException) { }
+    }
+}
+
+[CollectionDefinition("app")]
+public class AppCollection : ICollectionFixture<AppFixture>
+{
+}
