@@ -9,7 +9,6 @@ namespace NativeMedia
     {
         string NameWithoutExtension { get; }
         string Extension { get; }
-        string ContentType { get; }
         MediaFileType? Type { get; }
         Task<Stream> OpenReadAsync();
     }
@@ -31,7 +30,6 @@ namespace NativeMedia
     {
         internal MediaPickResult(IEnumerable<IMediaFile> files) { Files = files; }
         public IEnumerable<IMediaFile> Files { get; }
-        public bool HasCompletedSuccessfully => Files.Any();
     }
 
     /// <summary>The media kinds the app declares it uses (its permissions).</summary>
@@ -88,7 +86,6 @@ namespace NativeMedia
 
         public string NameWithoutExtension => Path.GetFileNameWithoutExtension(_path);
         public string Extension => Path.GetExtension(_path).TrimStart('.');
-        public string ContentType => Type == MediaFileType.Video ? "video/" + Extension.ToLowerInvariant() : "image/" + Extension.ToLowerInvariant();
         public MediaFileType? Type => Extension.ToLowerInvariant() is "mp4" or "3gp" or "mov" or "webm" ? MediaFileType.Video : MediaFileType.Image;
 
         public Task<Stream> OpenReadAsync() => Task.FromResult(_stream = File.OpenRead(_path));

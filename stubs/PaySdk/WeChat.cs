@@ -15,7 +15,6 @@ namespace Com.Tencent.MM.Opensdk.Modelbase
 {
     public abstract class BaseReq : Java.Lang.Object
     {
-        public string Transaction { get; set; }
         public abstract int Type { get; }
     }
 
@@ -23,7 +22,6 @@ namespace Com.Tencent.MM.Opensdk.Modelbase
     {
         public int ErrCode { get; set; }
         public string ErrStr { get; set; }
-        public string Transaction { get; set; }
         public abstract int Type { get; }
     }
 }
@@ -42,7 +40,6 @@ namespace Com.Tencent.MM.Opensdk.Modelpay
         public string NonceStr { get; set; }
         public string TimeStamp { get; set; }
         public string Sign { get; set; }
-        public string ExtData { get; set; }
         public override int Type => ConstantsAPI.CommandPayByWx;
 
         internal bool CheckArgs() => new[] { AppId, PartnerId, PrepayId, PackageValue, NonceStr, TimeStamp, Sign }.All(v => !string.IsNullOrEmpty(v));
@@ -51,8 +48,6 @@ namespace Com.Tencent.MM.Opensdk.Modelpay
     public class PayResp : BaseResp
     {
         public string PrepayId { get; set; }
-        public string ReturnKey { get; set; }
-        public string ExtData { get; set; }
         public override int Type => ConstantsAPI.CommandPayByWx;
     }
 }
@@ -111,9 +106,7 @@ namespace Com.Tencent.MM.Opensdk.Openapi
             {
                 ErrCode = paid ? 0 : -2,
                 ErrStr = paid ? null : "用户取消",
-                Transaction = pay.Transaction,
                 PrepayId = pay.PrepayId,
-                ExtData = pay.ExtData,
             };
             IWXAPIEventHandler handler;
             lock (Lock)

@@ -133,8 +133,6 @@ namespace Android.Content
         public Java.IO.File GetExternalFilesDir(string type)
             => Java.IO.File.Folder(Path.Combine(DataFolder, "external", type ?? ""));
 
-        public Android.Content.Res.Resources Resources { get; } = new();
-
         public virtual Java.Lang.Object GetSystemService(string name)
             => name == DownloadService ? Android.App.DownloadManager.Instance : null;
 
@@ -171,11 +169,9 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Name { get; set; }
-        public string Label { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
         public bool Exported { get; set; }
-        public Android.Content.PM.LaunchMode LaunchMode { get; set; }
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
         public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
     }
@@ -194,7 +190,6 @@ namespace Android.App
         public Android.Content.Intent Intent { get; set; }
 
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState) { }
-        protected virtual void OnNewIntent(Android.Content.Intent intent) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Android.Content.Intent data) { }
         public virtual void OnBackPressed() { }
         public virtual void Finish() { IsFinishing = true; }
@@ -213,9 +208,7 @@ namespace Android.Content.PM
         Orientation = 0x80, ScreenLayout = 0x100, UiMode = 0x200, ScreenSize = 0x400, SmallestScreenSize = 0x800
     }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
-
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum ScreenOrientation { Portrait = 1 }
 }
 
 namespace AndroidX.AppCompat.App
@@ -223,7 +216,6 @@ namespace AndroidX.AppCompat.App
     public class AppCompatDelegate
     {
         public const int ModeNightNo = 1;
-        public const int ModeNightYes = 2;
         public static int DefaultNightMode { get; set; } = -1;
         public int LocalNightMode { get; private set; } = -100;
         public void SetLocalNightMode(int mode) => LocalNightMode = mode;

@@ -136,14 +136,10 @@ namespace Android.Database
 {
     public interface ICursor : Android.Runtime.IJavaObject
     {
-        int Count { get; }
         bool MoveToFirst();
-        bool MoveToNext();
         int GetColumnIndex(string columnName);
         int GetInt(int columnIndex);
         long GetLong(int columnIndex);
-        string GetString(int columnIndex);
-        void Close();
     }
 
     /// <summary>A cursor over rows held in memory.</summary>
@@ -159,13 +155,9 @@ namespace Android.Database
             _rows = rows;
         }
 
-        public int Count => _rows.Count;
         public bool MoveToFirst() => (_position = 0) < _rows.Count;
-        public bool MoveToNext() => ++_position < _rows.Count;
         public int GetColumnIndex(string columnName) => Array.IndexOf(_columns, columnName);
         public int GetInt(int columnIndex) => Convert.ToInt32(_rows[_position][columnIndex]);
         public long GetLong(int columnIndex) => Convert.ToInt64(_rows[_position][columnIndex]);
-        public string GetString(int columnIndex) => Convert.ToString(_rows[_position][columnIndex]);
-        public void Close() { }
     }
 }

@@ -29,8 +29,6 @@ namespace Java.IO
 
         public string AbsolutePath { get; }
         public string Path => AbsolutePath;
-        public bool Exists() => System.IO.File.Exists(AbsolutePath) || Directory.Exists(AbsolutePath);
-        public bool Mkdirs() => !Exists() && Directory.CreateDirectory(AbsolutePath).Exists;
         public override string ToString() => AbsolutePath;
     }
 

@@ -4,6 +4,8 @@ namespace Java.Net { public sealed class URL : Java.Lang.Object { private URL() 
 
 namespace Java.Util { public sealed class UUID : Java.Lang.Object { private UUID() { } } }
 
+namespace Android.Content.Res { public sealed class Resources : Java.Lang.Object { private Resources() { } } }
+
 namespace Android.Webkit { public sealed class MimeTypeMap : Java.Lang.Object { private MimeTypeMap() { } } }
 
 namespace Android.Icu.Text { public sealed class SimpleDateFormat : Java.Lang.Object { private SimpleDateFormat() { } } }

@@ -25,21 +25,6 @@ namespace Android.Content
     }
 }
 
-namespace Android.Content.Res
-{
-    public class Resources : Java.Lang.Object
-    {
-        private const int StatusBarHeightId = 0x01050000;
-
-        public int GetIdentifier(string name, string defType, string defPackage)
-            => name == "status_bar_height" && defType == "dimen" && defPackage == "android" ? StatusBarHeightId : 0;
-
-        /// <summary>The status bar is 24 dp, in pixels of the device's display.</summary>
-        public int GetDimensionPixelSize(int id)
-            => id == StatusBarHeightId ? (int)System.Math.Round(24 * Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Density) : 0;
-    }
-}
-
 namespace Android.Net
 {
     public class Uri : Java.Lang.Object
@@ -48,9 +33,6 @@ namespace Android.Net
         private Uri(string text) { _text = text; }
 
         public static Uri Parse(string uriString) => new(uriString);
-        public static Uri FromFile(Java.IO.File file) => new(new System.Uri(file.AbsolutePath).AbsoluteUri);
-
-        public string Scheme => System.Uri.TryCreate(_text, UriKind.Absolute, out var u) ? u.Scheme : null;
         public string Path => System.Uri.TryCreate(_text, UriKind.Absolute, out var u) ? (u.IsFile ? u.LocalPath : u.AbsolutePath) : _text;
         public override string ToString() => _text;
     }
@@ -58,7 +40,7 @@ namespace Android.Net
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33, UpsideDownCake = 34 }
+    public enum BuildVersionCodes { P = 28, UpsideDownCake = 34 }
 
     public static class Build
     {
@@ -70,12 +52,10 @@ namespace Android.OS
         }
     }
 
+    /// <summary>The shared storage ("sdcard") of the device is the output folder.</summary>
     public static class Environment
     {
         public const string DirectoryDownloads = "Download";
-
-        /// <summary>The shared storage ("sdcard") of the device: the output folder.</summary>
-        public static Java.IO.File ExternalStorageDirectory => Java.IO.File.Folder(Stubs.DeviceScreen.OutputFolder);
 
         public static Java.IO.File GetExternalStoragePublicDirectory(string type)
             => Java.IO.File.Folder(System.IO.Path.Combine(Stubs.DeviceScreen.OutputFolder, type));
@@ -119,12 +99,9 @@ namespace Android.Util
     /// <summary>Logcat is the console.</summary>
     public static class Log
     {
-        public static int Debug(string tag, string msg) => Write("D", tag, msg);
-        public static int Error(string tag, string msg) => Write("E", tag, msg);
-
-        private static int Write(string level, string tag, string msg)
+        public static int Error(string tag, string msg)
         {
-            var line = $"{level}/{tag}: {msg}";
+            var line = $"E/{tag}: {msg}";
             Console.WriteLine(line);
             return line.Length;
         }

@@ -6,17 +6,11 @@ namespace Android.Views
     [Flags]
     public enum WindowManagerFlags { TurnScreenOn = 0x200000, TranslucentStatus = 0x4000000 }
 
-    [Flags]
-    public enum SystemUiFlags { Visible = 0, LightStatusBar = 0x2000 }
-
-    public enum StatusBarVisibility { Visible = 0 }
-
     public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
 
     public class Window : Java.Lang.Object
     {
         public WindowManagerFlags Flags { get; private set; }
-        public View DecorView { get; } = new(null);
         public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
     }
 
@@ -34,7 +28,6 @@ namespace Android.Views
         public Android.Content.Context Context { get; }
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public StatusBarVisibility SystemUiVisibility { get; set; }
 
         public event EventHandler<TouchEventArgs> Touch;
 

@@ -47,7 +47,7 @@ namespace Microsoft.Maui
             Microsoft.Maui.ApplicationModel.AndroidPlatform.CurrentActivity = this;
             var app = MauiApplication.Current;
             var context = new MauiContext(new HostServices(app.Services));
-            MauiWindow = (Microsoft.Maui.Controls.Window)app.Application.CreateWindow(new ActivationState(context, savedInstanceState == null ? null : new PersistedState()));
+            MauiWindow = (Microsoft.Maui.Controls.Window)app.Application.CreateWindow(new ActivationState(context));
             HeadlessHandlers.Attach(MauiWindow, context);
             ((IWindow)MauiWindow).Created();
             ((IWindow)MauiWindow).Activated();

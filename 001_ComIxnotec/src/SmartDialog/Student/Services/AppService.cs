@@ -34,7 +34,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
     #elif IOS || MACCATALYST
             MauiUIApplicationDelegate.Current.Services;
     #else
-	        null;
+	        IPlatformApplication.Current.Services;
     #endif
     }
 }
