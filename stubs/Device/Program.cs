@@ -96,8 +96,11 @@ bool Run(string[] args)
     return true;
 }
 
-ScreenLine Line(string number) =>
-    int.TryParse(number, out var n) && n >= 1 && n <= printer.Lines.Count ? printer.Lines[n - 1] : throw new ArgumentException($"no line {number}");
+ScreenLine Line(string number)
+{
+    var line = int.TryParse(number, out var n) && n >= 1 && n <= printer.Lines.Count ? printer.Lines[n - 1] : throw new ArgumentException($"no line {number}");
+    return line.Covered ? throw new InvalidOperationException($"line {number} is under the popup or alert on top") : line;
+}
 
 void Touch(Element target, bool down)
 {

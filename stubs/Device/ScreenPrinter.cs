@@ -12,7 +12,11 @@ using Microsoft.Maui.Controls;
 namespace Stubs.Device;
 
 /// <summary>One printed line: its text, the element a touch on it reaches, and what a tap does (returns a note to print).</summary>
-public sealed record ScreenLine(int Depth, string Text, object Element, Func<string> Tap);
+public sealed record ScreenLine(int Depth, string Text, object Element, Func<string> Tap)
+{
+    /// <summary>Under a popup or alert: a finger cannot reach it.</summary>
+    public bool Covered { get; init; }
+}
 
 public sealed class ScreenPrinter
 {
@@ -32,6 +36,7 @@ public sealed class ScreenPrinter
     public string Render(Page page)
     {
         all.Clear();
+        var top = 0;
         if (page != null)
         {
             Header($"== {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : " · " + page.Title)} ==");
@@ -41,11 +46,13 @@ public sealed class ScreenPrinter
         }
         foreach (var overlay in DeviceScreen.Overlays.ToList())
         {
+            top = all.Count;
             Header($"== popup: {overlay.Owner?.GetType().Name} ==");
             if (overlay.Content != null) Walk(overlay.Content, 0);
         }
         foreach (var dialog in DeviceScreen.Dialogs.ToList())
         {
+            top = all.Count;
             Header($"== alert{(string.IsNullOrEmpty(dialog.Title) ? "" : ": " + dialog.Title)} ==");
             if (!string.IsNullOrEmpty(dialog.Message)) Add(0, dialog.Message, dialog, null);
             for (var i = 0; i < dialog.Buttons.Count; i++)
@@ -56,10 +63,11 @@ public sealed class ScreenPrinter
         }
         Lines.Clear();
         var text = new List<string>();
-        foreach (var line in all)
+        for (var i = 0; i < all.Count; i++)
         {
+            var line = all[i];
             if (line.Depth < 0) { text.Add(line.Text); continue; }
-            Lines.Add(line);
+            Lines.Add(line with { Covered = i < top });
             text.Add($"{Lines.Count,4} {new string(' ', 2 * Math.Min(line.Depth, 8))}{line.Text}");
         }
         return string.Join(Environment.NewLine, text);
@@ -83,17 +91,16 @@ public sealed class ScreenPrinter
                 foreach (var span in l.FormattedText?.Spans.Where(HasTaps) ?? Enumerable.Empty<Span>())
                     Add(depth + 1, "[tap] " + span.Text, span);
                 return;
+            case ITouchAction:
+                var name = e is ImageButton ib0 ? ImageName(ib0.Source) : e is Image img0 ? ImageName(img0.Source)
+                    : string.Join(" ", Descendants(e).OfType<Label>().Where(x => x.IsVisible).Select(x => Flat(x.Text)));
+                Add(depth, "[button] " + name + off, e);
+                return;
             case Button b:
                 Add(depth, "[button] " + (string.IsNullOrEmpty(b.Text) ? ImageName(b.ImageSource) : Flat(b.Text)) + off, b);
                 return;
             case ImageButton ib:
                 Add(depth, "[button] [image] " + ImageName(ib.Source) + off, ib);
-                return;
-            case ITouchAction when e is Image img:
-                Add(depth, "[button] " + ImageName(img.Source) + off, e);
-                return;
-            case ITouchAction:
-                Add(depth, "[button] " + string.Join(" ", Descendants(e).OfType<Label>().Where(x => x.IsVisible).Select(x => Flat(x.Text))) + off, e);
                 return;
             case Image img when img.Source != null || HasTaps(img):
                 Add(depth, "[image] " + ImageName(img.Source) + (HasTaps(img) ? " [tap]" : ""), img);
@@ -110,7 +117,7 @@ public sealed class ScreenPrinter
                 Add(depth, $"[switch {(sw.IsToggled ? "on" : "off")}]{off}", sw);
                 return;
             case RadioButton r:
-                Add(depth, $"{(r.IsChecked ? "(o)" : "( )")} {(r.Content is View v ? string.Join(" ", Descendants(v).OfType<Label>().Select(x => x.Text)) : r.Content)}{off}", r);
+                Add(depth, $"{(r.IsChecked ? "(o)" : "( )")} {(r.Content is View v ? string.Join(" ", new[] { (Element)v }.Concat(Descendants(v)).OfType<Label>().Select(x => x.Text)) : r.Content)}{off}", r);
                 return;
             case Picker p:
                 Add(depth, $"[picker] {p.Title}: {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "(none)")}{off}", p);
@@ -260,9 +267,9 @@ public sealed class ScreenPrinter
             if (a is VisualElement { IsEnabled: false }) return () => "(disabled)";
             switch (a)
             {
+                case ITouchAction touch when a is View view: return () => { touch.TouchesBegan(); touch.TouchesEnded(view); return null; };
                 case Button b: return () => { b.SendClicked(); return null; };
                 case ImageButton ib: return () => { ib.SendClicked(); return null; };
-                case ITouchAction touch when a is View view: return () => { touch.TouchesBegan(); touch.TouchesEnded(view); return null; };
                 case CheckBox c: return () => { c.IsChecked = !c.IsChecked; return null; };
                 case Switch sw: return () => { sw.IsToggled = !sw.IsToggled; return null; };
                 case RadioButton r: return () => { r.IsChecked = true; return null; };

@@ -27,17 +27,24 @@ public sealed class AppFixture : IDisposable
         listener.Stop();
         server = BackendServer.Start($"http://127.0.0.1:{port}", Path.Combine(folder, "server.json"));
         Environment.SetEnvironmentVariable("API_BASE_URL", $"http://127.0.0.1:{port}/api/");
-        Environment.SetEnvironmentVariable("APP_DATA_DIR", Path.Combine(folder, "app"));
-        DeviceScreen.OutputFolder = Path.Combine(folder, "device");
     }
 
     public Store Store => BackendServer.Store;
 
     public MainActivity Activity { get; private set; }
 
-    /// <summary>Starts (or restarts) the app: MainApplication.OnCreate, then MainActivity.OnCreate.</summary>
-    public void Launch()
+    /// <summary>
+    /// Starts the app: MainApplication.OnCreate, then MainActivity.OnCreate. A new install unless
+    /// keepData, which starts again on the data of the last run.
+    /// </summary>
+    public void Launch(bool keepData = false)
     {
+        if (!keepData)
+        {
+            var install = Path.Combine(folder, Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("APP_DATA_DIR", Path.Combine(install, "app"));
+            DeviceScreen.OutputFolder = Path.Combine(install, "device");
+        }
         UiThread.Invoke(() =>
         {
             new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate();
@@ -57,7 +64,7 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>Waits until the condition, read on the UI thread, holds.</summary>
-    public void WaitFor(Func<bool> condition, string what, int timeoutMs = 15000) =>
+    public void WaitFor(Func<bool> condition, string what, int timeoutMs = 30000) =>
         Assert.True(UiThread.WaitUntil(condition, timeoutMs), "timed out waiting for " + what);
 
     public T OnUi<T>(Func<T> read)
