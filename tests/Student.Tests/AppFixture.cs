@@ -65,7 +65,7 @@ public sealed class AppFixture : IDisposable
 
     /// <summary>Waits until the condition, read on the UI thread, holds.</summary>
     public void WaitFor(Func<bool> condition, string what, int timeoutMs = 30000) =>
-        Assert.True(UiThread.WaitUntil(condition, timeoutMs), "timed out waiting for " + what);
+        Assert.True(UiThread.WaitUntil(condition, timeoutMs), "timed out waiting for " + what + " on " + OnUi(() => CurrentPage?.GetType().Name) + " " + string.Join("|", DeviceScreen.Dialogs.Select(d => d.Message)));
 
     public T OnUi<T>(Func<T> read)
     {

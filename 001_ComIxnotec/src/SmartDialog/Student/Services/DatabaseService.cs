@@ -30,9 +30,8 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
             string dbFile = fileService.GetDataFilePath("smart_dialog.db3", new string[] { "db" });
             SQLiteConnectionString connectionString = new SQLiteConnectionString(dbFile, true, key);
             database = new SQLiteAsyncConnection(connectionString);
-            // Table creation is started but not awaited, so queries issued right after
-            // construction may run before the tables exist.
-            InitDb();
+            // The tables are created before the service is handed out, so the first query finds them.
+            InitDb().GetAwaiter().GetResult();
         }
 
         public virtual Task InitDb()
