@@ -140,6 +140,8 @@ public static class MauiProgram
         RegisterPageAndViewModel<LoginPage, LoginViewModel>(services);
         RegisterPageAndViewModel<BookListPage, BookListViewModel>(services);
         RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
+        RegisterPageAndViewModel<ReadingPage, ReadingViewModel>(services);
+        RegisterPageAndViewModel<BookContentPopup, BookContentViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();

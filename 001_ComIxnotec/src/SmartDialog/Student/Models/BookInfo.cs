@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Newtonsoft.Json;
 using SQLite;
 using System.Diagnostics;
+using System.Xml.Serialization;
 
 namespace Com.Ixnotec.SmartDialog.Student.Models
 {
@@ -118,9 +119,15 @@ namespace Com.Ixnotec.SmartDialog.Student.Models
         public int PageNo { get; set; }
 
         /// <summary>
-        /// 图像页面数据
+        /// 图像页面数据(配置中的文件名, 读取后为本地完整路径)
         /// </summary>
-        public ImageSource PageImage { get; set; }
+        public string PageImage { get; set; }
+
+        /// <summary>
+        /// Kept out of the XML, so it is null after loading until set.
+        /// </summary>
+        [XmlIgnore]
+        public ImageSource PageImageSource { get; set; }
 
         /// <summary>
         /// 当前页面包含的字幕信息
@@ -149,6 +156,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Models
         /// 用于自动输入对话，提示当前条目
         /// </summary>
         [ObservableProperty]
+        [property: XmlIgnore]
         bool isSelected;
         /// <summary>
         /// 书籍段落音频

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 
-namespace Com.Ixnotec.Ai.TalkEasy.ViewModels;
+namespace Com.Ixnotec.SmartDialog.Student.ViewModels;
 
 public partial class BookContentViewModel : BaseViewModel<(string title, string content)>, IPopupViewModel
 {

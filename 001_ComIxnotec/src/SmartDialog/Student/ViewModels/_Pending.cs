@@ -1,0 +1,16 @@
+// placeholders until their jobs join
+using Com.Ixnotec.SmartDialog.Student.Core;
+using Com.Ixnotec.SmartDialog.Student.Models;
+
+namespace Com.Ixnotec.SmartDialog.Student.ViewModels;
+
+public partial class AiDialogViewModel : BaseViewModel<BookInfo>
+{
+    public AiDialogViewModel(INavigationService navigationService) : base(navigationService)
+    {
+    }
+
+    public override void Prepare(BookInfo parameter)
+    {
+    }
+}
