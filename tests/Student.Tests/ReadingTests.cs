@@ -1,0 +1,129 @@
+using Com.Ixnotec.SmartDialog.Student;
+using Com.Ixnotec.SmartDialog.Student.Core;
+using Com.Ixnotec.SmartDialog.Student.Models;
+using Com.Ixnotec.SmartDialog.Student.Services;
+using Com.Ixnotec.SmartDialog.Student.ViewModels;
+using Com.Ixnotec.SmartDialog.Student.Views;
+using Stubs;
+using Xunit;
+
+namespace Student.Tests;
+
+[Collection("app")]
+public class ReadingTests(AppFixture app)
+{
+    private static int users;
+
+    /// <summary>Starts the app and logs a new user in with phone and password.</summary>
+    private string LogIn()
+    {
+        var phone = $"1395{Environment.ProcessId % 1000:000}{Interlocked.Increment(ref users):0000}";
+        app.Store.AddUser(phone, "abc123", "reader");
+        app.Launch();
+        app.WaitFor(() => app.CurrentPage is BookListPage || app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "first page");
+        if (app.OnUi(() => app.CurrentPage is BookListPage))
+        {
+            UiThread.Invoke(() => ((App)Application.Current).LoadLoginPage());
+        }
+        UiThread.Invoke(() =>
+        {
+            var vm = ((LoginPage)app.CurrentPage).ViewModel;
+            vm.SwitchLoginTypeCommand.Execute("Password");
+            vm.Account = phone;
+            vm.Password = "abc123";
+            vm.AcceptAgreement = true;
+            vm.LoginCommand.Execute(null);
+        });
+        app.WaitFor(() => app.CurrentPage is BookListPage, "book list");
+        return phone;
+    }
+
+    private BookInfo FetchBook(int id) =>
+        AppService.GetService<IRestApiService>().GetAsync<BookInfo>("book/{id}", urlSegment: new() { { "id", id.ToString() } }).GetAwaiter().GetResult().Data;
+
+    /// <summary>Opens the book the way the book list does and waits until it is loaded (or refused).</summary>
+    private ReadingViewModel Open(BookInfo book)
+    {
+        var before = app.OnUi(() => app.CurrentPage);
+        app.OnUi(() => AppService.GetService<INavigationService>().NavigateAsync<ReadingViewModel, BookInfo>(book));
+        app.WaitFor(() => app.CurrentPage is ReadingPage page && page != before, "reading page");
+        var viewModel = app.OnUi(() => ((ReadingPage)app.CurrentPage).ViewModel);
+        app.WaitFor(() => viewModel.Initialized && !viewModel.IsLoading || DeviceScreen.Dialogs.Count > 0, "book loaded");
+        return viewModel;
+    }
+
+    private string ResourceFolder(int id) => AppService.GetService<ILocalFileService>().GetReadingBookResourcePath(id.ToString());
+
+    [Fact]
+    public void AFreeBookOpensWithPagesParagraphsAndFavourite()
+    {
+        var user = app.Store.FindUser(LogIn());
+        var vm = Open(FetchBook(1));
+        Assert.Equal((1, 2), app.OnUi(() => (vm.PageNumber, vm.PageCount)));
+        Assert.Equal("Mia puts a little seed in the ground.", app.OnUi(() => vm.BookPageInfo.ParagraphsList[0].Text));
+        Assert.True(File.Exists(app.OnUi(() => vm.BookPageInfo.PageImage)));
+
+        // Next page: the last page counts the book as read.
+        UiThread.Invoke(() => vm.PageIndex = 1);
+        Assert.Equal(2, app.OnUi(() => vm.PageNumber));
+        app.WaitFor(() => user.Completed.Contains(1), "reading reported");
+
+        // Play the page: the paragraphs reach the speaker one by one, then it stops.
+        UiThread.Invoke(() => vm.PlayCurrentPageCommand.Execute(null));
+        Assert.Equal(PlayStatus.PlaySinglePage, app.OnUi(() => vm.PlayStatus));
+        app.WaitFor(() => vm.PlayStatus == PlayStatus.Stop, "page played", 30000);
+
+        // Favourite on, kept after reopening, then off.
+        UiThread.Invoke(() => vm.CollectChangedCommand.Execute(null));
+        app.WaitFor(() => vm.ReadingInfo.IsCollect, "favourite on");
+        Assert.Contains(1, user.Favorites);
+        UiThread.Invoke(() => vm.CloseCommand.Execute(null));
+        app.WaitFor(() => app.CurrentPage is BookListPage, "back to list");
+        vm = Open(FetchBook(1));
+        Assert.True(app.OnUi(() => vm.ReadingInfo.IsCollect));
+        UiThread.Invoke(() => vm.CollectChangedCommand.Execute(null));
+        app.WaitFor(() => !vm.ReadingInfo.IsCollect, "favourite off");
+        Assert.DoesNotContain(1, user.Favorites);
+    }
+
+    [Fact]
+    public void APaidBookIsRefusedWithoutATerm()
+    {
+        LogIn();
+        var vm = Open(FetchBook(3));
+        app.WaitFor(() => DeviceScreen.Dialogs.Count > 0, "refusal");
+        var dialog = DeviceScreen.Dialogs.Last();
+        Assert.Contains("权限", dialog.Message);
+        UiThread.Invoke(() => dialog.Answer(0));
+        app.WaitFor(() => app.CurrentPage is BookListPage, "page closed");
+        Assert.Null(app.OnUi(() => vm.ReadingInfo));
+        Assert.False(File.Exists(Path.Combine(ResourceFolder(3), "book.xml")));
+    }
+
+    [Fact]
+    public void ANewVersionIsDownloadedAgain()
+    {
+        LogIn();
+        Open(FetchBook(2));
+        var marker = Path.Combine(ResourceFolder(2), "marker");
+        File.WriteAllText(marker, "");
+        UiThread.Invoke(() => ((ReadingPage)app.CurrentPage).ViewModel.CloseCommand.Execute(null));
+        app.WaitFor(() => app.CurrentPage is BookListPage, "back to list");
+
+        // Same version: no download.
+        Open(FetchBook(2));
+        Assert.True(File.Exists(marker));
+        UiThread.Invoke(() => ((ReadingPage)app.CurrentPage).ViewModel.CloseCommand.Execute(null));
+        app.WaitFor(() => app.CurrentPage is BookListPage, "back to list");
+
+        lock (app.Store.Lock)
+        {
+            var book = app.Store.D.Books.Find(b => b.Id == 2);
+            book.Version = (int.Parse(book.Version) + 1).ToString();
+            app.Store.Save();
+        }
+        var vm = Open(FetchBook(2));
+        Assert.False(File.Exists(marker));
+        Assert.Equal(2, app.OnUi(() => vm.PageCount));
+    }
+}
