@@ -288,7 +288,7 @@ public sealed class ScreenPrinter
             case SelectableItemsView sv when sv.SelectionMode == SelectionMode.Single:
                 return () => { sv.SelectedItem = info.Item; return null; };
             case CarouselView cv:
-                return () => { cv.CurrentItem = info.Item; return null; };
+                return () => { cv.CurrentItem = info.Item; cv.Position = info.Index; return null; };
         }
         return null;
     }

@@ -21,6 +21,8 @@ public class ReadingTests(AppFixture app)
         app.Store.AddUser(phone, "abc123", "reader");
         app.Launch();
         app.WaitFor(() => app.CurrentPage is BookListPage || app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "first page");
+        // The database creates its tables without waiting (first run): wait for them here.
+        AppService.GetService<IDatabaseService>().InitDb().GetAwaiter().GetResult();
         if (app.OnUi(() => app.CurrentPage is BookListPage))
         {
             UiThread.Invoke(() => ((App)Application.Current).LoadLoginPage());
@@ -87,9 +89,9 @@ public class ReadingTests(AppFixture app)
     }
 
     [Fact]
-    public void APaidBookIsRefusedWithoutATerm()
+    public void APaidBookIsRefusedWithoutATermAndOpensWithOne()
     {
-        LogIn();
+        var phone = LogIn();
         var vm = Open(FetchBook(3));
         app.WaitFor(() => DeviceScreen.Dialogs.Count > 0, "refusal");
         var dialog = DeviceScreen.Dialogs.Last();
@@ -98,6 +100,11 @@ public class ReadingTests(AppFixture app)
         app.WaitFor(() => app.CurrentPage is BookListPage, "page closed");
         Assert.Null(app.OnUi(() => vm.ReadingInfo));
         Assert.False(File.Exists(Path.Combine(ResourceFolder(3), "book.xml")));
+
+        // With a term the book opens (its archive has a password).
+        app.Store.Grant(phone, 1, 2, 30);
+        vm = Open(FetchBook(3));
+        Assert.Equal("We go to the zoo on Sunday.", app.OnUi(() => vm.BookPageInfo.ParagraphsList[0].Text));
     }
 
     [Fact]

@@ -213,7 +213,8 @@ public partial class ReadingViewModel : BaseViewModel<BookInfo>
         }
         PageNumber = value + 1;
         BookPageInfo = ReadingPages[value];
-        if (PlayStatus == PlayStatus.PlayOneSentence)
+        // 手动翻页停止单句/单页朗读, 整体朗读继续
+        if (PlayStatus is PlayStatus.PlayOneSentence or PlayStatus.PlaySinglePage)
         {
             StopPlaying();
         }
@@ -245,20 +246,6 @@ public partial class ReadingViewModel : BaseViewModel<BookInfo>
             readingReported = false;
         }
     }
-
-    public ICommand NextPageCommand => nextPageCommand ??= new RelayCommand(() =>
-    {
-        if (PageIndex < PageCount - 1) PageIndex++;
-    });
-
-    ICommand nextPageCommand;
-
-    public ICommand PreviousPageCommand => previousPageCommand ??= new RelayCommand(() =>
-    {
-        if (PageIndex > 0) PageIndex--;
-    });
-
-    ICommand previousPageCommand;
 
     /// <summary>
     /// 朗读/停止当前页
