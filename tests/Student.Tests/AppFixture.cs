@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using Android.Runtime;
 using Com.Ixnotec.SmartDialog.Student;
+using Com.Ixnotec.SmartDialog.Student.Views;
 using Microsoft.AspNetCore.Builder;
 using Stubs;
 using Stubs.Server;
@@ -51,6 +52,28 @@ public sealed class AppFixture : IDisposable
             Activity = new MainActivity();
             Activity.PerformCreate(null);
         });
+    }
+
+    private static int users;
+
+    /// <summary>A new install; a new user (made in the store) logs in with phone and password and reaches the book list.</summary>
+    public string LogIn(string password = "abc123")
+    {
+        var phone = $"137{Interlocked.Increment(ref users):00000000}";
+        Store.AddUser(phone, password, "学生" + users);
+        Launch();
+        WaitFor(() => CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
+        UiThread.Invoke(() =>
+        {
+            var viewModel = ((LoginPage)CurrentPage).ViewModel;
+            viewModel.SwitchLoginTypeCommand.Execute("Password");
+            viewModel.Account = phone;
+            viewModel.Password = password;
+            viewModel.AcceptAgreement = true;
+            viewModel.LoginCommand.Execute(null);
+        });
+        WaitFor(() => CurrentPage is BookListPage, "book list");
+        return phone;
     }
 
     /// <summary>The page on top: the last modal page, else the navigation page's current page.</summary>

@@ -12,33 +12,7 @@ namespace Student.Tests;
 [Collection("app")]
 public class ReadingTests(AppFixture app)
 {
-    private static int users;
-
-    /// <summary>Starts the app and logs a new user in with phone and password.</summary>
-    private string LogIn()
-    {
-        var phone = $"1395{Environment.ProcessId % 1000:000}{Interlocked.Increment(ref users):0000}";
-        app.Store.AddUser(phone, "abc123", "reader");
-        app.Launch();
-        app.WaitFor(() => app.CurrentPage is BookListPage || app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "first page");
-        // The database creates its tables without waiting (first run): wait for them here.
-        AppService.GetService<IDatabaseService>().InitDb().GetAwaiter().GetResult();
-        if (app.OnUi(() => app.CurrentPage is BookListPage))
-        {
-            UiThread.Invoke(() => ((App)Application.Current).LoadLoginPage());
-        }
-        UiThread.Invoke(() =>
-        {
-            var vm = ((LoginPage)app.CurrentPage).ViewModel;
-            vm.SwitchLoginTypeCommand.Execute("Password");
-            vm.Account = phone;
-            vm.Password = "abc123";
-            vm.AcceptAgreement = true;
-            vm.LoginCommand.Execute(null);
-        });
-        app.WaitFor(() => app.CurrentPage is BookListPage, "book list");
-        return phone;
-    }
+    private string LogIn() => app.LogIn();
 
     private BookInfo FetchBook(int id) =>
         AppService.GetService<IRestApiService>().GetAsync<BookInfo>("book/{id}", urlSegment: new() { { "id", id.ToString() } }).GetAwaiter().GetResult().Data;
