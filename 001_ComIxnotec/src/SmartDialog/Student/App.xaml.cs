@@ -101,6 +101,7 @@ namespace Com.Ixnotec.SmartDialog.Student
                         // The current login is saved only after auto-login succeeds, then the book
                         // list replaces the login page.
                         await LoginInfo.SaveCurrent();
+                        await LoginInfo.Current.LoadUserInfo();
                         LoadMainPage();
                         return;
                     }

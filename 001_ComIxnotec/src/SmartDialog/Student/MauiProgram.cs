@@ -140,6 +140,9 @@ public static class MauiProgram
         RegisterPageAndViewModel<LoginPage, LoginViewModel>(services);
         RegisterPageAndViewModel<BookListPage, BookListViewModel>(services);
         RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
+        RegisterPageAndViewModel<MyAccountPage, MyAccountViewModel>(services);
+        RegisterPageAndViewModel<RechargeRecordPage, RechargeRecordViewModel>(services);
+        RegisterPageAndViewModel<SystemOrderListPage, SystemOrderListViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();

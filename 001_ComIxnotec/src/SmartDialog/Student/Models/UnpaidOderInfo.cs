@@ -72,6 +72,9 @@ namespace Com.Ixnotec.SmartDialog.Student.Models
     }
 
     [JsonIgnore]
+    public string MaskedAccount => Utils.CommonUtils.MaskPhoneNumber(Account);
+
+    [JsonIgnore]
     public string DisplayName => "下单人：" + (Own ? "(本人)" : Name);
 
     [ObservableProperty]

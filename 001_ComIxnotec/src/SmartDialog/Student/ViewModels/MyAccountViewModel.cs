@@ -11,6 +11,7 @@ using Com.Ixnotec.SmartDialog.Student.Utils;
 using Microsoft.Maui.ApplicationModel;
 using NativeMedia;
 using System;
+using Common = Com.Ixnotec.SmartDialog.Student.Services.RestApi.Common;
 
 namespace Com.Ixnotec.SmartDialog.Student.ViewModels
 {
@@ -23,12 +24,12 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
         IToastService toastService;
 
 
-        public ICommand SelectRQCodeCommand => selectRQCodeCommand ??= new AsyncRelayCommand(async () =>
+        public ICommand SelectQRCodeCommand => selectQRCodeCommand ??= new AsyncRelayCommand(async () =>
         {
             await NavigationService.NavigateAsync<MyPosterViewModel>();
         });
 
-        ICommand selectRQCodeCommand;
+        ICommand selectQRCodeCommand;
         /// <summary>
         /// 激活卡命令
         /// </summary>

@@ -2,15 +2,18 @@ namespace Com.Ixnotec.SmartDialog.Student.Views;
 
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using Com.Ixnotec.SmartDialog.Student.Models;
 using Com.Ixnotec.SmartDialog.Student.Services;
+using Com.Ixnotec.SmartDialog.Student.Utils;
+using Com.Ixnotec.SmartDialog.Student.ViewModels;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Syncfusion.Maui.Popup;
 
 [NavigationPagePresentation]
-public partial class MyAccountPage : BasePage<ViewModels.MyAccountViewModel>
+public partial class MyAccountPage : BasePage<MyAccountViewModel>
 {
     public List<SelectableItem> CateList { get; set; } = new()
     {
@@ -21,12 +24,61 @@ public partial class MyAccountPage : BasePage<ViewModels.MyAccountViewModel>
     public MyAccountPage()
     {
         InitializeComponent();
+        rowDefinition1.Height = CommonUtils.SafeTopMargin;
+        label1.Text = CommonUtils.MaskPhoneNumber(LoginInfo.Current?.UserInfo?.Account);
+        levelPopup.ContentTemplate = new DataTemplate(() => new cw(this).LoadDataTemplate());
+        BindingContextChanged += OnPageBindingContextChanged;
+        TrackViewModel(BindingContext as MyAccountViewModel);
 
         collectionView.ItemsSource = CateList;
 
         // Preselects the settings tab so the icons and visible section match its IsSelected flag
         // from the start.
         collectionView.SelectedItem = CateList[0];
+    }
+
+    private MyAccountViewModel _trackedViewModel;
+
+    private void OnPageBindingContextChanged(object sender, EventArgs e)
+    {
+        TrackViewModel(BindingContext as MyAccountViewModel);
+    }
+
+    private void TrackViewModel(MyAccountViewModel viewModel)
+    {
+        // Unhooking the previous view model keeps a replaced one from still driving this page and
+        // stops the page being held by it.
+        if (_trackedViewModel != null)
+        {
+            ((INotifyPropertyChanged)_trackedViewModel).PropertyChanged -= OnViewModelPropertyChanged;
+        }
+
+        _trackedViewModel = viewModel;
+
+        // A null context leaves nothing tracked and the page as it was.
+        if (viewModel != null)
+        {
+            rowDefinition1.Height = CommonUtils.SafeTopMargin;
+            label1.Text = CommonUtils.MaskPhoneNumber(LoginInfo.Current?.UserInfo?.Account);
+            UpdatePointsWarning(viewModel);
+            ((INotifyPropertyChanged)viewModel).PropertyChanged += OnViewModelPropertyChanged;
+        }
+    }
+
+    private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        // A null or empty property name means all properties changed, so the warning is
+        // re-evaluated then as well as on its own change.
+        if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "PointsWarning")
+        {
+            UpdatePointsWarning((MyAccountViewModel)sender);
+        }
+    }
+
+    private void UpdatePointsWarning(MyAccountViewModel viewModel)
+    {
+        // The notice shows only while the warning has text; null or empty hides it.
+        label2.IsVisible = !string.IsNullOrEmpty(viewModel.PointsWarning);
     }
 
     public double CalculatedWidth
@@ -86,5 +138,120 @@ public partial class MyAccountPage : BasePage<ViewModels.MyAccountViewModel>
     void LevelInfo_Tapped(object sender, EventArgs e)
     {
         levelPopup.ShowRelativeToView(levelInfoBtn, PopupRelativePosition.AlignBottomLeft);
+    }
+
+    private sealed partial class cw
+    {
+        private readonly object[] parentValues;
+
+        public cw(params object[] parentValues)
+        {
+            this.parentValues = parentValues;
+        }
+
+        /// <summary>
+        /// Every colour lookup is cast to Color, so a key that resolves to another type throws
+        /// here.
+        /// </summary>
+        internal object LoadDataTemplate()
+        {
+            var border = new Border
+            {
+                BackgroundColor = (Color)FindResource("White"),
+                WidthRequest = 110d,
+                HeightRequest = 70d
+            };
+
+            // The Auto column sizes to the wider caption and the Star column gives the values
+            // the rest of the width. The two Star rows split the card's 70 height equally.
+            var grid = new Grid
+            {
+                ColumnDefinitions = new ColumnDefinitionCollection(
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Star)),
+                RowDefinitions = new RowDefinitionCollection(
+                    new RowDefinition(GridLength.Star),
+                    new RowDefinition(GridLength.Star)),
+                RowSpacing = 10d,
+                ColumnSpacing = 8d,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+
+            var levelCaption = new Label
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                VerticalOptions = LayoutOptions.Center,
+                Text = "当前等级",
+                TextColor = (Color)FindResource("Gray400"),
+                FontSize = 12d
+            };
+            // No column is set, so the caption stays in column 0.
+            Grid.SetRow(levelCaption, 0);
+            grid.Children.Add(levelCaption);
+
+            var levelValue = new Label
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(levelValue, 0);
+            Grid.SetColumn(levelValue, 1);
+            // The source is LoginInfo.Current rather than the card's BindingContext, so the
+            // value follows the account data whatever context the card is given.
+            levelValue.SetBinding(Label.TextProperty, new Binding("UserInfo.RightInfo.Level", source: LoginInfo.Current));
+            levelValue.TextColor = (Color)FindResource("Gray500");
+            levelValue.FontSize = 13d;
+            grid.Children.Add(levelValue);
+
+            var growthCaption = new Label
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                VerticalOptions = LayoutOptions.Center,
+                Text = "成长值",
+                TextColor = (Color)FindResource("Gray400"),
+                FontSize = 12d
+            };
+            Grid.SetRow(growthCaption, 1);
+            grid.Children.Add(growthCaption);
+
+            var growthValue = new Label
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(growthValue, 1);
+            Grid.SetColumn(growthValue, 1);
+            growthValue.SetBinding(Label.TextProperty, new Binding("UserInfo.RightInfo.Growth", source: LoginInfo.Current));
+            growthValue.TextColor = (Color)FindResource("Gray500");
+            growthValue.FontSize = 13d;
+            grid.Children.Add(growthValue);
+
+            border.Content = grid;
+            return border;
+        }
+
+        /// <summary>
+        /// Looks a key up in each of parentValues in order, so the first element holding it
+        /// wins, then falls back to the application resources. If no scope has the key it
+        /// throws rather than returning null, so a missing key stops the whole template from
+        /// loading.
+        /// </summary>
+        private object FindResource(string key)
+        {
+            if (parentValues != null)
+            {
+                foreach (var parent in parentValues)
+                {
+                    if (parent is VisualElement element && element.Resources.TryGetValue(key, out var value))
+                        return value;
+                }
+            }
+
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out var appValue))
+                return appValue;
+
+            throw new KeyNotFoundException($"StaticResource not found for key {key}");
+        }
     }
 }

@@ -1,4 +1,5 @@
 using Com.Ixnotec.SmartDialog.Student.Services;
+using Com.Ixnotec.SmartDialog.Student.Utils;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
 
 namespace Com.Ixnotec.SmartDialog.Student.Views {
@@ -15,6 +16,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Views {
         {
             // Must run first so the XAML's named elements and bindings exist before use.
             this.InitializeComponent();
+            rowDefinition1.Height = CommonUtils.SafeTopMargin;
         }
     }
 }

@@ -1,4 +1,5 @@
 using Com.Ixnotec.SmartDialog.Student.Services;
+using Com.Ixnotec.SmartDialog.Student.Utils;
 using Com.Ixnotec.SmartDialog.Student.ViewModels;
 
 namespace Com.Ixnotec.SmartDialog.Student.Views;
@@ -14,5 +15,6 @@ public partial class SystemOrderListPage : BasePage<SystemOrderListViewModel>
 	{
 		// Must run first: it builds the XAML-named elements such as popup and collectionView.
 		InitializeComponent();
+		rowDefinition1.Height = CommonUtils.SafeTopMargin;
 	}
 }

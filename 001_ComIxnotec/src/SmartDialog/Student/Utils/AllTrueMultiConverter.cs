@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Linq;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Utils
+namespace Com.Ixnotec.SmartDialog.Student.Utils
 {
     /// <summary>
     /// Output is true only when every input is a bool true; any other input makes it false.
