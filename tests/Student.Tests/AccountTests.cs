@@ -32,7 +32,9 @@ public class AccountTests(AppFixture app) : IDisposable
         var right = app.OnUi(() => LoginInfo.Current.UserInfo.RightInfo);
         Assert.Equal(500, right.Points);
         Assert.Equal(60, right.Balance);
-        Assert.Contains("到期", app.OnUi(() => string.Concat(right.BalanceDisplay.Spans.Select(s => s.Text))));
+        var shown = app.OnUi(() => string.Concat(right.BalanceDisplay.Spans.Select(s => s.Text)));
+        Assert.Contains("到期", shown);
+        Assert.Contains("可用时长: 1小时0分钟", shown);
 
         // 等级弹框
         UiThread.Invoke(() => Tap(page.FindByName<Label>("levelInfoBtn")));
@@ -190,8 +192,18 @@ public class AccountTests(AppFixture app) : IDisposable
         Assert.Contains(orders, o => o.Own && o.OrderStateString == "未支付");
         Assert.Contains(orders, o => !o.Own && o.OrderStateString == "代付" && o.MaskedAccount == "138****1111");
 
-        // 详情
+        // 行模板: 代付订单可勾选, 手机号打码
         var forwarded = orders.First(o => !o.Own);
+        var row = app.OnUi(() =>
+        {
+            var v = (View)((DataTemplate)app.CurrentPage.Resources["recordTemplate"]).CreateContent();
+            v.BindingContext = forwarded;
+            return v;
+        });
+        Assert.True(app.OnUi(() => row.FindByName<CheckBox>("checkBox1").IsVisible));
+        Assert.Contains("138****1111", app.OnUi(() => Texts(row)));
+
+        // 详情
         UiThread.Invoke(() => vm.ShowDetailsCommand.Execute(forwarded));
         app.WaitFor(() => DeviceScreen.Overlays.Any(o => Texts(o.Content).Contains("下单人：小红")), "details popup");
         UiThread.Invoke(() => DeviceScreen.Overlays.Last().Close());

@@ -36,13 +36,12 @@ namespace Com.Ixnotec.SmartDialog.Student.Utils
         }
 
         /// <summary>
-        /// 时长(秒)显示为 x小时x分钟
+        /// 时长(分钟, 服务端余额的单位)显示为 x小时x分钟
         /// </summary>
-        public static string GetDisplayBalance(long seconds)
+        public static string GetDisplayBalance(long minutes)
         {
-            var hours = seconds / 3600;
-            var minutes = seconds % 3600 / 60;
-            return hours > 0 ? $"{hours}小时{minutes}分钟" : $"{minutes}分钟";
+            var hours = minutes / 60;
+            return hours > 0 ? $"{hours}小时{minutes % 60}分钟" : $"{minutes}分钟";
         }
 
         public static string GetDisplayPrice(double price) => $"¥{price:0.00}";
