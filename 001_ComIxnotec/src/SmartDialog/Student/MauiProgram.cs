@@ -142,6 +142,9 @@ public static class MauiProgram
         RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
         RegisterPageAndViewModel<ReadingPage, ReadingViewModel>(services);
         RegisterPageAndViewModel<BookContentPopup, BookContentViewModel>(services);
+        RegisterPageAndViewModel<MyAccountPage, MyAccountViewModel>(services);
+        RegisterPageAndViewModel<RechargeRecordPage, RechargeRecordViewModel>(services);
+        RegisterPageAndViewModel<SystemOrderListPage, SystemOrderListViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();
