@@ -3,6 +3,7 @@ using Com.Ixnotec.SmartDialog.Student.ViewModels;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Primitives;
+using LayoutAlignment = Microsoft.Maui.Primitives.LayoutAlignment;
 
 namespace Com.Ixnotec.SmartDialog.Student.Views;
 
@@ -62,7 +63,7 @@ public partial class SearchBooksPopup : Popup
         }
     }
 
-    private void SearchContentTapped(object sender, TappedEventArgs e)
+    private void SearchContentTapped(object sender, EventArgs e)
     {
         bookListViewModel.SearchBookCommand.Execute(null);
     }

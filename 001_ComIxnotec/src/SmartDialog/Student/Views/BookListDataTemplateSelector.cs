@@ -1,6 +1,6 @@
-using Com.Ixnotec.Ai.TalkEasy.Models;
+using Com.Ixnotec.SmartDialog.Student.Models;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Views
+namespace Com.Ixnotec.SmartDialog.Student.Views
 {
     public class BookListDataTemplateSelector : DataTemplateSelector
     {

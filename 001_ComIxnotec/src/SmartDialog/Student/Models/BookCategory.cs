@@ -1,9 +1,9 @@
-using Com.Ixnotec.Ai.TalkEasy.Utils;
+using Com.Ixnotec.SmartDialog.Student.Utils;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Newtonsoft.Json;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Models;
+namespace Com.Ixnotec.SmartDialog.Student.Models;
 
 /// <summary>
 /// 书籍类型
