@@ -96,7 +96,7 @@ public sealed class ScreenPrinter
                 Add(depth, "[button] " + string.Join(" ", Descendants(e).OfType<Label>().Where(x => x.IsVisible).Select(x => Flat(x.Text))) + off, e);
                 return;
             case Image img when img.Source != null || HasTaps(img):
-                Add(depth, "[image] " + ImageName(img.Source) + (HasTaps(img) ? " [tap]" : ""), img);
+                Add(depth, "[image] " + ImageName(img.Source) + Transformations(img) + (HasTaps(img) ? " [tap]" : ""), img);
                 return;
             case InputView input:
                 var value = input is Entry { IsPassword: true } ? new string('●', input.Text?.Length ?? 0) : input.Text;
@@ -238,6 +238,10 @@ public sealed class ScreenPrinter
         _ => "(" + source.GetType().Name + ")",
     };
 
+    /// <summary>A CachedImage's transformations, e.g. " (Grayscale)" on a cover not yet read.</summary>
+    private static string Transformations(Image img) =>
+        img is FFImageLoading.Maui.CachedImage { Transformations.Count: > 0 } c ? $" ({string.Join(", ", c.Transformations.Select(t => t.Key))})" : "";
+
     private static bool HasTaps(object e) => Taps(e).Any();
 
     private static IEnumerable<TapGestureRecognizer> Taps(object e) => e switch
@@ -260,9 +264,10 @@ public sealed class ScreenPrinter
             if (a is VisualElement { IsEnabled: false }) return () => "(disabled)";
             switch (a)
             {
+                // a touch control first: its TouchesEnded raises Tapped, then Clicked
+                case ITouchAction touch when a is View view: return () => { touch.TouchesBegan(); touch.TouchesEnded(view); return null; };
                 case Button b: return () => { b.SendClicked(); return null; };
                 case ImageButton ib: return () => { ib.SendClicked(); return null; };
-                case ITouchAction touch when a is View view: return () => { touch.TouchesBegan(); touch.TouchesEnded(view); return null; };
                 case CheckBox c: return () => { c.IsChecked = !c.IsChecked; return null; };
                 case Switch sw: return () => { sw.IsToggled = !sw.IsToggled; return null; };
                 case RadioButton r: return () => { r.IsChecked = true; return null; };
