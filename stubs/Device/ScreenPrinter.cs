@@ -103,7 +103,7 @@ public sealed class ScreenPrinter
                 Add(depth, "[button] [image] " + ImageName(ib.Source) + off, ib);
                 return;
             case Image img when img.Source != null || HasTaps(img):
-                Add(depth, "[image] " + ImageName(img.Source) + (HasTaps(img) ? " [tap]" : ""), img);
+                Add(depth, "[image] " + ImageName(img.Source) + Transformations(img) + (HasTaps(img) ? " [tap]" : ""), img);
                 return;
             case InputView input:
                 var value = input is Entry { IsPassword: true } ? new string('●', input.Text?.Length ?? 0) : input.Text;
@@ -245,6 +245,10 @@ public sealed class ScreenPrinter
         _ => "(" + source.GetType().Name + ")",
     };
 
+    /// <summary>A CachedImage's transformations, e.g. " (Grayscale)" on a cover not yet read.</summary>
+    private static string Transformations(Image img) =>
+        img is FFImageLoading.Maui.CachedImage { Transformations.Count: > 0 } c ? $" ({string.Join(", ", c.Transformations.Select(t => t.Key))})" : "";
+
     private static bool HasTaps(object e) => Taps(e).Any();
 
     private static IEnumerable<TapGestureRecognizer> Taps(object e) => e switch
@@ -267,6 +271,7 @@ public sealed class ScreenPrinter
             if (a is VisualElement { IsEnabled: false }) return () => "(disabled)";
             switch (a)
             {
+                // a touch control first: its TouchesEnded raises Tapped, then Clicked
                 case ITouchAction touch when a is View view: return () => { touch.TouchesBegan(); touch.TouchesEnded(view); return null; };
                 case Button b: return () => { b.SendClicked(); return null; };
                 case ImageButton ib: return () => { ib.SendClicked(); return null; };
