@@ -56,6 +56,24 @@ public class CameraBarcodeReaderView : ContentView
 
     public event EventHandler<BarcodeDetectionEventArgs> BarcodesDetected;
 
+    private IDispatcherTimer camera;
+
+    /// <summary>The camera runs while the view is in a window: it takes a frame every half second.</summary>
+    public CameraBarcodeReaderView()
+    {
+        PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName != nameof(Window)) return;
+            camera?.Stop();
+            camera = null;
+            if (Window == null || Dispatcher == null) return;
+            camera = Dispatcher.CreateTimer();
+            camera.Interval = TimeSpan.FromMilliseconds(500);
+            camera.Tick += (_, _) => { try { CaptureFrame(); } catch (Exception ex) { Console.WriteLine("E/Camera: " + ex.Message); } };
+            camera.Start();
+        };
+    }
+
     /// <summary>
     /// The camera takes a frame: the image in DeviceScreen.PhotoFile is read and, when it holds a code,
     /// BarcodesDetected is raised with what was read. No photo, no code or detection off: no event, empty result.

@@ -102,8 +102,16 @@ namespace Microsoft.Maui
     /// <summary>Handlers with no native view: they let pages count as shown and answer navigation requests at once.</summary>
     internal static class HeadlessHandlers
     {
+        // Popup contents are no window descendants: they get their handlers when shown.
+        private static Action<Microsoft.Maui.Controls.Element> _attachOverlay;
+        static HeadlessHandlers() => DeviceScreen.Overlays.CollectionChanged += (_, e) =>
+        {
+            foreach (var overlay in e.NewItems?.OfType<Overlay>() ?? []) if (overlay.Content != null) _attachOverlay?.Invoke(overlay.Content);
+        };
+
         public static void Attach(Microsoft.Maui.Controls.Window window, IMauiContext context)
         {
+            var appAssembly = MauiApplication.Current.Application.GetType().Assembly;
             var windowHandler = new HeadlessWindowHandler();
             windowHandler.SetMauiContext(context);
             window.Handler = windowHandler;
@@ -115,12 +123,21 @@ namespace Microsoft.Maui
                     handler.SetMauiContext(context);
                     page.Handler = handler;
                 }
+                // Views the app maps to its own handlers (e.g. a snapshot view) get them, as on the phone.
+                else if (element is Microsoft.Maui.Controls.View view && view.Handler == null
+                         && context.Handlers.GetHandlerType(view.GetType()) is { } type && type.Assembly == appAssembly)
+                {
+                    var handler = (IViewHandler)Activator.CreateInstance(type);
+                    handler.SetMauiContext(context);
+                    view.Handler = handler;
+                }
             }
             void AttachTree(Microsoft.Maui.Controls.Element element)
             {
                 AttachPage(element);
                 foreach (var child in ((Microsoft.Maui.Controls.IElementController)element).LogicalChildren.ToList()) AttachTree(child);
             }
+            _attachOverlay = AttachTree;
             window.DescendantAdded += (_, e) => AttachPage(e.Element);
             window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(window.Page) && window.Page != null) AttachTree(window.Page); };
             window.ModalPushing += (_, e) => AttachTree(e.Modal);

@@ -145,6 +145,12 @@ public static class MauiProgram
         RegisterPageAndViewModel<MyAccountPage, MyAccountViewModel>(services);
         RegisterPageAndViewModel<RechargeRecordPage, RechargeRecordViewModel>(services);
         RegisterPageAndViewModel<SystemOrderListPage, SystemOrderListViewModel>(services);
+        RegisterPageAndViewModel<VoiceSettingPopup, VoiceSettingViewModel>(services);
+        RegisterPageAndViewModel<MyPosterPopup, MyPosterViewModel>(services);
+        RegisterPageAndViewModel<AppAboutPage, AppAboutViewModel>(services);
+        RegisterPageAndViewModel<ChangePasswordPage, ChangePasswordViewModel>(services);
+        RegisterPageAndViewModel<ActivateCardPage, ActivateCardViewModel>(services);
+        RegisterPageAndViewModel<CodeScanPage, CodeScanViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();

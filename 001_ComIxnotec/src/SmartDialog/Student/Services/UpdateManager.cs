@@ -63,6 +63,11 @@ public class UpdateManager : IUpdateManager
                                 break;
                         }
                     }
+                    else
+                    {
+                        // 查不到下载任务, 结束等待
+                        downloading = false;
+                    }
                 }
             }
         });

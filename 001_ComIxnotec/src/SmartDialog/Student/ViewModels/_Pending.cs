@@ -7,21 +7,11 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels;
 
 public partial class RechargeViewModel : BaseViewModelResult<bool> { public RechargeViewModel(INavigationService n) : base(n) { } }
 
-public partial class ActivateCardViewModel : BaseViewModelResult<bool> { public ActivateCardViewModel(INavigationService n) : base(n) { } }
-
 public partial class PaySelectionViewModel : BaseViewModel<List<UnpaidOderInfo>, bool>
 {
     public PaySelectionViewModel(INavigationService n) : base(n) { }
     public override void Prepare(List<UnpaidOderInfo> parameter) { }
 }
-
-public partial class MyPosterViewModel : BaseViewModel { public MyPosterViewModel(INavigationService n) : base(n) { } }
-
-public partial class VoiceSettingViewModel : BaseViewModel { public VoiceSettingViewModel(INavigationService n) : base(n) { } }
-
-public partial class AppAboutViewModel : BaseViewModel { public AppAboutViewModel(INavigationService n) : base(n) { } }
-
-public partial class ChangePasswordViewModel : BaseViewModel { public ChangePasswordViewModel(INavigationService n) : base(n) { } }
 
 public partial class AiDialogViewModel : BaseViewModel<BookInfo>
 {

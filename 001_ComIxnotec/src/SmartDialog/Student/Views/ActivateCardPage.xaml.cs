@@ -9,6 +9,7 @@ public partial class ActivateCardPage : BasePage<ActivateCardViewModel>
     public ActivateCardPage()
 	{
 		InitializeComponent();
+		rowDefinition1.Height = Utils.CommonUtils.SafeTopMargin;
 	}
 
     private void PasswordCompleted(object sender, EventArgs e)

@@ -20,6 +20,50 @@ namespace Com.Ixnotec.SmartDialog.Student.Platforms.Handlers
     /// </summary>
     public class SnapshotableViewHandler : ContentViewHandler
     {
+        protected override object CreatePlatformView() => new object();
+
+        protected override void ConnectHandler(object platformView)
+        {
+            base.ConnectHandler(platformView);
+            if (VirtualView is SnapshotableView view) view.SnapshotRequested = Snapshot;
+        }
+
+        protected override void DisconnectHandler(object platformView)
+        {
+            if (VirtualView is SnapshotableView view) view.SnapshotRequested = null;
+            base.DisconnectHandler(platformView);
+        }
+
+        /// <summary>
+        /// 截图保存为 PNG: 无原生视图时, 按视图大小(像素)铺白底, 把其中的图片等比居中画上
+        /// </summary>
+        private bool Snapshot(string fileName)
+        {
+            if (VirtualView is not View view || string.IsNullOrEmpty(fileName)) return false;
+            var density = DeviceDisplay.Current.MainDisplayInfo.Density > 0 ? DeviceDisplay.Current.MainDisplayInfo.Density : 1;
+            int Pixels(double size, double request) => (int)Math.Max(1, (size > 0 ? size : request > 0 ? request : 300) * density);
+            int width = Pixels(view.Width, view.WidthRequest), height = Pixels(view.Height, view.HeightRequest);
+            var png = BigGustave.PngBuilder.Create(width, height, false);
+            for (var y = 0; y < height; y++)
+                for (var x = 0; x < width; x++)
+                    png.SetPixel(255, 255, 255, x, y);
+            foreach (var file in view.GetVisualTreeDescendants().OfType<Image>().Select(i => (i.Source as FileImageSource)?.File).Where(File.Exists))
+            {
+                var image = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(file), StbImageSharp.ColorComponents.RedGreenBlue);
+                var scale = Math.Min((double)width / image.Width, (double)height / image.Height);
+                int w = (int)(image.Width * scale), h = (int)(image.Height * scale), left = (width - w) / 2, top = (height - h) / 2;
+                for (var y = 0; y < h; y++)
+                    for (var x = 0; x < w; x++)
+                    {
+                        var i = ((int)(y / scale) * image.Width + (int)(x / scale)) * 3;
+                        png.SetPixel(image.Data[i], image.Data[i + 1], image.Data[i + 2], left + x, top + y);
+                    }
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(fileName)!);
+            using var stream = File.Create(fileName);
+            png.Save(stream);
+            return true;
+        }
     }
 
     /// <summary>
@@ -27,6 +71,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Platforms.Handlers
     /// </summary>
     public class AutoFontSizeLabelHandler : LabelHandler
     {
+        protected override object CreatePlatformView() => new object();
     }
 }
 

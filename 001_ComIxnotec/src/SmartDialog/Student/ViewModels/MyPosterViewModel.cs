@@ -1,9 +1,9 @@
-using Com.Ixnotec.Ai.TalkEasy.Core;
+using Com.Ixnotec.SmartDialog.Student.Core;
 using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.Threading.Tasks;
 
-namespace Com.Ixnotec.Ai.TalkEasy.ViewModels
+namespace Com.Ixnotec.SmartDialog.Student.ViewModels
 {
     public partial class MyPosterViewModel : BaseViewModel,IPopupViewModel
     {

@@ -1,14 +1,14 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Com.Ixnotec.Ai.TalkEasy.Core;
-using Com.Ixnotec.Ai.TalkEasy.Services;
-using Com.Ixnotec.Ai.TalkEasy.Utils;
+using Com.Ixnotec.SmartDialog.Student.Core;
+using Com.Ixnotec.SmartDialog.Student.Services;
+using Com.Ixnotec.SmartDialog.Student.Utils;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.ApplicationModel;
 
-namespace Com.Ixnotec.Ai.TalkEasy.ViewModels;
+namespace Com.Ixnotec.SmartDialog.Student.ViewModels;
 
 /// <summary>
 /// Response body of app/last_version; Url holds a Base64 string.

@@ -1,8 +1,8 @@
 using CommunityToolkit.Maui.Core.Platform;
-using Com.Ixnotec.Ai.TalkEasy.Utils;
-using Com.Ixnotec.Ai.TalkEasy.ViewModels;
+using Com.Ixnotec.SmartDialog.Student.Utils;
+using Com.Ixnotec.SmartDialog.Student.ViewModels;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Views
+namespace Com.Ixnotec.SmartDialog.Student.Views
 {
     public partial class ChangePasswordPage : BasePage<ChangePasswordViewModel>
     {
