@@ -43,10 +43,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Platforms.Handlers
             var density = DeviceDisplay.Current.MainDisplayInfo.Density > 0 ? DeviceDisplay.Current.MainDisplayInfo.Density : 1;
             int Pixels(double size, double request) => (int)Math.Max(1, (size > 0 ? size : request > 0 ? request : 300) * density);
             int width = Pixels(view.Width, view.WidthRequest), height = Pixels(view.Height, view.HeightRequest);
-            var png = BigGustave.PngBuilder.Create(width, height, false);
-            for (var y = 0; y < height; y++)
-                for (var x = 0; x < width; x++)
-                    png.SetPixel(255, 255, 255, x, y);
+            var rgb = Enumerable.Repeat((byte)255, width * height * 3).ToArray();
             foreach (var file in view.GetVisualTreeDescendants().OfType<Image>().Select(i => (i.Source as FileImageSource)?.File).Where(File.Exists))
             {
                 var image = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(file), StbImageSharp.ColorComponents.RedGreenBlue);
@@ -54,11 +51,12 @@ namespace Com.Ixnotec.SmartDialog.Student.Platforms.Handlers
                 int w = (int)(image.Width * scale), h = (int)(image.Height * scale), left = (width - w) / 2, top = (height - h) / 2;
                 for (var y = 0; y < h; y++)
                     for (var x = 0; x < w; x++)
-                    {
-                        var i = ((int)(y / scale) * image.Width + (int)(x / scale)) * 3;
-                        png.SetPixel(image.Data[i], image.Data[i + 1], image.Data[i + 2], left + x, top + y);
-                    }
+                        Array.Copy(image.Data, ((int)(y / scale) * image.Width + (int)(x / scale)) * 3, rgb, ((top + y) * width + left + x) * 3, 3);
             }
+            var png = BigGustave.PngBuilder.Create(width, height, false);
+            for (var y = 0; y < height; y++)
+                for (var x = 0; x < width; x++)
+                    png.SetPixel(rgb[(y * width + x) * 3], rgb[(y * width + x) * 3 + 1], rgb[(y * width + x) * 3 + 2], x, y);
             Directory.CreateDirectory(Path.GetDirectoryName(fileName)!);
             using var stream = File.Create(fileName);
             png.Save(stream);
