@@ -39,7 +39,8 @@ public class ScreensTests(AppFixture app) : IDisposable
             vm.LoginCommand.Execute(null);
             return 0;
         });
-        app.WaitFor(() => app.CurrentPage is BookListPage, "book list");
+        if (!UiThread.WaitUntil(() => app.CurrentPage is BookListPage, 15000))
+            Assert.Fail("no book list: " + app.OnUi(() => string.Join(",", DeviceScreen.Dialogs.Select(d => d.Message)) + " " + app.CurrentPage + " " + ((LoginPage)app.CurrentPage).ViewModel.IsLoading+ " " + ((LoginPage)app.CurrentPage).ViewModel.Account) + " EXC " + string.Join(" | ", app.Store.D.Exceptions.Select(e => e.Content.Split((char)10)[0])));
     }
 
     private void Open(Func<INavigationService, Task> navigate) =>
@@ -216,6 +217,22 @@ public class ScreensTests(AppFixture app) : IDisposable
         }
         Assert.Equal(balance + 150, app.Store.FindUser(phone).Balance);
         Assert.IsType<ActivateCardPage>(app.OnUi(() => app.CurrentPage));
+    }
+
+    [Fact]
+    public void J21_ScanWithoutACodeGivesTheToast()
+    {
+        LogIn();
+        Open(n => n.NavigateAsync<ActivateCardViewModel, bool>());
+        var vm = Page<ActivateCardPage>().ViewModel;
+        Run(vm.ScanCodeCommand);
+        var scan = Page<CodeScanPage>();
+        Assert.Equal("充值卡码", app.OnUi(() => scan.ViewModel.Title));
+        var reader = app.OnUi(() => scan.FindByName<CameraBarcodeReaderView>("barcodeReader"));
+        Assert.NotNull(app.OnUi(() => reader.Window));
+        Run(scan.ViewModel.CloseCommand);
+        app.WaitFor(() => DeviceScreen.Toasts.Contains("扫码失败，可以尝试输入卡号"), "scan failed toast");
+        Assert.Null(app.OnUi(() => reader.Window));
     }
 
     [Fact]
