@@ -12,19 +12,12 @@ namespace Student.Tests;
 
 /// <summary>Account screens (J13-J17) and card activation (J21), opened through the navigation service.</summary>
 [Collection("app")]
-public class ScreensTests(AppFixture app) : IDisposable
+public class ScreensTests(AppFixture app)
 {
-    private static long nextPhone = 13900000100;
-
     private string LogIn(string password = "pass123")
     {
-        var phone = (nextPhone++).ToString();
-        app.Store.AddUser(phone, password);
-        app.Launch();
         app.OnUi(() => { DeviceScreen.Dialogs.Clear(); DeviceScreen.Overlays.Clear(); return 0; });
-        app.WaitFor(() => app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
-        LogInOnPage(phone, password);
-        return phone;
+        return app.LogIn(password);
     }
 
     private void LogInOnPage(string phone, string password)
@@ -39,8 +32,7 @@ public class ScreensTests(AppFixture app) : IDisposable
             vm.LoginCommand.Execute(null);
             return 0;
         });
-        if (!UiThread.WaitUntil(() => app.CurrentPage is BookListPage, 15000))
-            Assert.Fail("no book list: " + app.OnUi(() => string.Join(",", DeviceScreen.Dialogs.Select(d => d.Message)) + " " + app.CurrentPage + " " + ((LoginPage)app.CurrentPage).ViewModel.IsLoading+ " " + ((LoginPage)app.CurrentPage).ViewModel.Account) + " EXC " + string.Join(" | ", app.Store.D.Exceptions.Select(e => e.Content.Split((char)10)[0])));
+        app.WaitFor(() => app.CurrentPage is BookListPage, "book list");
     }
 
     private void Open(Func<INavigationService, Task> navigate) =>
@@ -65,12 +57,6 @@ public class ScreensTests(AppFixture app) : IDisposable
         var image = ImageResult.FromMemory(File.ReadAllBytes(file), ColorComponents.RedGreenBlueAlpha);
         var source = new ZXing.RGBLuminanceSource(image.Data, image.Width, image.Height, ZXing.RGBLuminanceSource.BitmapFormat.RGBA32);
         return new ZXing.BarcodeReaderGeneric().Decode(source)?.Text;
-    }
-
-    public void Dispose()
-    {
-        // Later tests start without this test's saved session.
-        AppService.GetService<IDatabaseService>()?.ClearTable("LoginInfo").GetAwaiter().GetResult();
     }
 
     [Fact]
@@ -196,6 +182,7 @@ public class ScreensTests(AppFixture app) : IDisposable
         app.OnUi(() => { vm.CardNumber = "CARD0001"; vm.CardPassword = "pw1234"; return 0; });
         Run(vm.CompleteCommand);
         Answer("开卡成功");
+        app.WaitFor(() => vm.CardNumber == "", "fields cleared");
         Assert.Equal(balance + 100, app.Store.FindUser(phone).Balance);
         app.OnUi(() => { vm.CardNumber = "CARD0001"; vm.CardPassword = "pw1234"; return 0; });
         Run(vm.CompleteCommand);
