@@ -121,14 +121,22 @@ public class ScreensTests(AppFixture app)
     }
 
     [Fact]
-    public async Task J16_HelpPageOpensWithItsUrl()
+    public async Task J16_HelpPagesOpenFromTheAccountPage()
     {
         LogIn();
-        var url = new Uri(new Uri(Environment.GetEnvironmentVariable("API_BASE_URL")!), "/doc/app_help.htm").ToString();
-        Open(n => n.NavigateAsync<CommonWebPageViewModel, (string, string, bool), bool>((url, "帮 助", false)));
-        app.WaitFor(() => app.CurrentPage is CommonWebPage { ViewModel.Url: var u } && u == url, "help page");
+        Open(n => n.NavigateAsync<MyAccountViewModel, bool>());
+        var account = Page<MyAccountPage>().ViewModel;
         using var http = new HttpClient();
-        Assert.True((await http.GetAsync(url)).IsSuccessStatusCode);
+        foreach (var (command, page) in new[] { (account.HelpCommand, "/doc/app_help.htm"), (account.FaqCommand, "/doc/faq.htm"),
+                     (account.PointsHelpCommand, "/doc/level_help.htm"), (account.FeedbackCommand, "/api/app/feedback") })
+        {
+            Run(command);
+            var web = Page<CommonWebPage>().ViewModel;
+            Assert.EndsWith(page, app.OnUi(() => web.Url));
+            Assert.True((await http.GetAsync(app.OnUi(() => web.Url))).IsSuccessStatusCode);
+            Run(web.CloseCommand);
+            Page<MyAccountPage>();
+        }
     }
 
     [Fact]
@@ -231,7 +239,7 @@ public class ScreensTests(AppFixture app)
         var vm = Page<ActivateCardPage>().ViewModel;
         app.OnUi(() => { vm.CardNumber = "AB-12"; vm.CardPassword = "pw1234"; return 0; });
         Run(vm.CompleteCommand);
-        app.WaitFor(() => DeviceScreen.Dialogs.Any(), "refusal");
+        Answer("卡号或密码格式不正确");
         Assert.Equal(0, card.UsedBy);
     }
 }
