@@ -184,7 +184,8 @@ public class ScreensTests(AppFixture app)
         app.Store.AddCard("CARD0001", "pw1234", 1, 100);
         app.Store.AddCard("CARD0002", "pw5678", 1, 50);
         var balance = app.Store.FindUser(phone).Balance;
-        Open(n => n.NavigateAsync<ActivateCardViewModel, bool>());
+        Open(n => n.NavigateAsync<MyAccountViewModel, bool>());
+        Run(Page<MyAccountPage>().ViewModel.ActivateCardCommand);
         var vm = Page<ActivateCardPage>().ViewModel;
 
         app.OnUi(() => { vm.CardNumber = "CARD0001"; vm.CardPassword = "pw1234"; return 0; });
@@ -192,6 +193,7 @@ public class ScreensTests(AppFixture app)
         Answer("开卡成功");
         app.WaitFor(() => vm.CardNumber == "", "fields cleared");
         Assert.Equal(balance + 100, app.Store.FindUser(phone).Balance);
+        Assert.Equal(balance + 100, app.OnUi(() => Com.Ixnotec.SmartDialog.Student.Models.LoginInfo.Current.UserInfo.RightInfo.Balance));
         app.OnUi(() => { vm.CardNumber = "CARD0001"; vm.CardPassword = "pw1234"; return 0; });
         Run(vm.CompleteCommand);
         Answer("该卡已被使用");

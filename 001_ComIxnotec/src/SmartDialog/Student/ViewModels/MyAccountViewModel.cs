@@ -405,6 +405,8 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
             dbService = AppService.GetService<IDatabaseService>();
             toastService = AppService.GetService<IToastService>();
             updateManagerService = AppService.GetService<IUpdateManager>();
+            // 充值(开卡)成功后刷新权益
+            AppService.GetService<IMessengerService>().Subscribe<RechargeSuccessMessage, UserRightInfo>(this, right => LoginInfo.Current.UserInfo.RightInfo = right);
         }
 
         /// <summary>
