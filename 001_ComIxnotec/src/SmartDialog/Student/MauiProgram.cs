@@ -140,6 +140,8 @@ public static class MauiProgram
         RegisterPageAndViewModel<LoginPage, LoginViewModel>(services);
         RegisterPageAndViewModel<BookListPage, BookListViewModel>(services);
         RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
+        RegisterPageAndViewModel<RechargePage, RechargeViewModel>(services);
+        RegisterPageAndViewModel<PaySelectionPage, PaySelectionViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();

@@ -9,6 +9,11 @@ namespace Com.Ixnotec.SmartDialog.Student.Models
         /// 1 and 2 are the numbers given in the summary, so keep them.
         /// </summary>
         WeChat = 1,
-        Alipay = 2
+        Alipay = 2,
+
+        /// <summary>
+        /// 3 他人代付(服务器 pay_type=3)
+        /// </summary>
+        Behalf = 3
     }
 }

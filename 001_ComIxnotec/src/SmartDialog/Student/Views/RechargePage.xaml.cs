@@ -11,6 +11,7 @@ public partial class RechargePage : BasePage<RechargeViewModel>
 	public RechargePage()
 	{
 		InitializeComponent();
+		rowDefinition1.Height = CommonUtils.SafeTopMargin;
 	}
     private void RadioButton_CheckedChanged(object sender, CheckedChangedEventArgs e)
     {

@@ -1,6 +1,6 @@
 using System.Globalization;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Utils
+namespace Com.Ixnotec.SmartDialog.Student.Utils
 {
     public class PhoneNumberMaskConverter : IValueConverter
     {
