@@ -1,0 +1,151 @@
+using Com.Alipay.Sdk.App;
+using Com.Ixnotec.SmartDialog.Student.Core;
+using Com.Ixnotec.SmartDialog.Student.Models;
+using Com.Ixnotec.SmartDialog.Student.Services;
+using Com.Ixnotec.SmartDialog.Student.ViewModels;
+using Com.Ixnotec.SmartDialog.Student.Views;
+using Stubs;
+using Xunit;
+
+namespace Student.Tests;
+
+/// <summary>J22 recharge and J23 pay, opened directly through the navigation service.</summary>
+[Collection("app")]
+public class RechargeTests(AppFixture app) : IDisposable
+{
+    private static int count;
+
+    /// <summary>Launches the app without a saved session and logs in as a new user.</summary>
+    private string LogIn()
+    {
+        var phone = $"1370{Environment.ProcessId % 10000:D4}{Interlocked.Increment(ref count):D3}";
+        app.Store.AddUser(phone, "secret1");
+        ForgetSession();
+        app.Launch();
+        app.WaitFor(() => app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
+        app.OnUi(() =>
+        {
+            var vm = ((LoginPage)app.CurrentPage).ViewModel;
+            vm.SwitchLoginTypeCommand.Execute("Password");
+            vm.Account = phone;
+            vm.Password = "secret1";
+            vm.AcceptAgreement = true;
+            vm.LoginCommand.Execute(null);
+            return 0;
+        });
+        app.WaitFor(() => app.CurrentPage is BookListPage, "book list");
+        return phone;
+    }
+
+    private void ForgetSession()
+    {
+        if (app.Activity != null) AppService.GetService<IDatabaseService>()!.ClearTable(nameof(LoginInfo)).GetAwaiter().GetResult();
+    }
+
+    public void Dispose() => ForgetSession();
+
+    private RechargeViewModel OpenRecharge()
+    {
+        app.OnUi(() => AppService.GetService<INavigationService>()!.NavigateAsync<RechargeViewModel, bool>());
+        app.WaitFor(() => app.CurrentPage is RechargePage { ViewModel: { Initialized: true, IsLoading: false } }, "recharge page");
+        return app.OnUi(() => ((RechargePage)app.CurrentPage).ViewModel);
+    }
+
+    /// <summary>Chooses goods 1 (10小时会话时长, ¥30) with a quantity, as the radio button and stepper do, and submits.</summary>
+    private PaySelectionViewModel SubmitOrder(int quantity, RechargeViewModel vm = null)
+    {
+        vm ??= OpenRecharge();
+        app.OnUi(() =>
+        {
+            vm.SelectedItem = vm.GoodsList.SelectMany(g => g).First(g => g.Id == 1);
+            AppService.GetService<IMessengerService>()!.Publish(new ChangeGoodsQtyMessage(quantity));
+            return 0;
+        });
+        app.WaitFor(() => vm.PriceInfo.OriPrice == 30 * quantity, "price");
+        app.OnUi(() => { vm.CompleteCommand.Execute(null); return 0; });
+        app.WaitFor(() => app.CurrentPage is PaySelectionPage { ViewModel: { Initialized: true, IsLoading: false } }, "pay page");
+        return app.OnUi(() => ((PaySelectionPage)app.CurrentPage).ViewModel);
+    }
+
+    private Dialog WaitDialog(string text)
+    {
+        app.WaitFor(() => DeviceScreen.Dialogs.Any(d => d.Message?.Contains(text) == true), "dialog " + text);
+        return app.OnUi(() => DeviceScreen.Dialogs.Last(d => d.Message?.Contains(text) == true));
+    }
+
+    private void Answer(Dialog dialog) => app.OnUi(() => { dialog.Answer(0); return 0; });
+
+    [Fact]
+    public void J22_RechargeListsGoodsGroupedPricesWithDiscountAndSubmitsToThePayPage()
+    {
+        var phone = LogIn();
+        var vm = OpenRecharge();
+        Assert.Equal(new[] { "可用时长", "固定期限" }, app.OnUi(() => vm.GoodsList.Select(g => g.Name).ToArray()));
+        app.OnUi(() => { vm.SelectedItem = vm.GoodsList[0][0]; return vm.GetRechargePrice(); });
+        app.WaitFor(() => vm.PriceInfo.DisPrice == 30 && !vm.HasDiscount, "price of one");
+
+        var pay = SubmitOrder(3, vm);
+        // 3 units: 0.9 off
+        Assert.Equal(81, app.OnUi(() => pay.PriceInfo.DisPrice));
+        Assert.Equal(0.9, app.OnUi(() => pay.PriceInfo.DisRatio));
+        var order = app.OnUi(() => pay.Orders.Single());
+        Assert.Equal(app.Store.LastOrder(phone).Id, order.Id);
+        Assert.Equal(0, app.Store.LastOrder(phone).State);
+    }
+
+    [Fact]
+    public void J22_SubmitWithoutChosenGoodsIsRefused()
+    {
+        LogIn();
+        var vm = OpenRecharge();
+        app.OnUi(() => { vm.CompleteCommand.Execute(null); return 0; });
+        Answer(WaitDialog("请选择要购买的商品"));
+        Assert.IsType<RechargePage>(app.OnUi(() => app.CurrentPage));
+    }
+
+    [Fact]
+    public void J23_PaidWithAlipayTheServerConfirmsAndRightsGrow()
+    {
+        var phone = LogIn();
+        var balance = app.Store.FindUser(phone).Balance;
+        var pay = SubmitOrder(1);
+        PayTask.NextAnswerPaid = true;
+        app.OnUi(() => { pay.ConfirmCommand.Execute(null); return 0; });
+        app.WaitFor(() => app.Store.LastPay(phone) != null, "pay created");
+        app.Store.MarkPaid(app.Store.LastPay(phone).No);
+        Answer(WaitDialog("支付成功"));
+        app.WaitFor(() => app.CurrentPage is BookListPage, "recharge and pay pages closed");
+        Assert.Equal(balance + 600, app.Store.FindUser(phone).Balance);
+    }
+
+    [Theory]
+    [InlineData(PayType.Alipay)]
+    [InlineData(PayType.WeChat)]
+    public void J23_UnpaidAnswerShowsTheFailureAndTheOrderStaysUnpaid(PayType type)
+    {
+        var phone = LogIn();
+        var pay = SubmitOrder(1);
+        app.OnUi(() => { pay.SelectZhifuTypeCommand.Execute(type); pay.ConfirmCommand.Execute(null); return 0; });
+        Answer(WaitDialog("支付失败"));
+        Assert.Equal(0, app.Store.LastOrder(phone).State);
+        Assert.Equal(-2, app.Store.LastPay(phone).State);
+        Assert.IsType<PaySelectionPage>(app.OnUi(() => app.CurrentPage));
+    }
+
+    [Fact]
+    public void J23_PayOnBehalfNeedsAKnownAccount()
+    {
+        var phone = LogIn();
+        var friend = phone[..^3] + "999";
+        var pay = SubmitOrder(1);
+        app.OnUi(() => { pay.SelectZhifuTypeCommand.Execute(PayType.Behalf); pay.Telephone = "13000000000"; pay.ToPaidForYourCommand.Execute(null); return 0; });
+        Answer(WaitDialog("用户不存在"));
+        Assert.False(app.OnUi(() => pay.IsAccountExist));
+        Assert.Equal(0, app.Store.LastOrder(phone).ForwardTo);
+
+        app.Store.AddUser(friend, "secret1", "小明");
+        app.OnUi(() => { pay.Telephone = friend; pay.ToPaidForYourCommand.Execute(null); return 0; });
+        Answer(WaitDialog("代付"));
+        Assert.Equal(app.Store.FindUser(friend).Id, app.Store.LastOrder(phone).ForwardTo);
+    }
+}
