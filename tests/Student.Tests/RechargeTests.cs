@@ -23,6 +23,8 @@ public class RechargeTests(AppFixture app) : IDisposable
         ForgetSession();
         app.Launch();
         app.WaitFor(() => app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
+        // The app creates its tables without waiting; a login saved before they exist is lost.
+        app.WaitFor(() => SessionTableReady(), "database");
         app.OnUi(() =>
         {
             var vm = ((LoginPage)app.CurrentPage).ViewModel;
@@ -33,8 +35,14 @@ public class RechargeTests(AppFixture app) : IDisposable
             vm.LoginCommand.Execute(null);
             return 0;
         });
-        app.WaitFor(() => app.CurrentPage is BookListPage, "book list");
+        app.WaitFor(() => app.CurrentPage is BookListPage, "book list", 30000);
         return phone;
+    }
+
+    private static bool SessionTableReady()
+    {
+        try { AppService.GetService<IDatabaseService>()!.GetTableDataList<LoginInfo>().GetAwaiter().GetResult(); return true; }
+        catch (SQLite.SQLiteException) { return false; }
     }
 
     private void ForgetSession()
@@ -116,6 +124,22 @@ public class RechargeTests(AppFixture app) : IDisposable
         Answer(WaitDialog("支付成功"));
         app.WaitFor(() => app.CurrentPage is BookListPage, "recharge and pay pages closed");
         Assert.Equal(balance + 600, app.Store.FindUser(phone).Balance);
+    }
+
+    [Fact]
+    public void J23_PointsCoveringThePricePayAtOnce()
+    {
+        var phone = LogIn();
+        app.Store.SetPoints(phone, 5000, DateTime.Today.AddDays(100));
+        var balance = app.Store.FindUser(phone).Balance;
+        var pay = SubmitOrder(1);
+        app.OnUi(() => { pay.UsePoints = "3000"; pay.IsChecked = true; return 0; });
+        app.WaitFor(() => pay.PriceInfo.DisPrice == 0, "price after points");
+        app.OnUi(() => { pay.ConfirmCommand.Execute(null); return 0; });
+        Answer(WaitDialog("支付成功"));
+        Assert.Equal(balance + 600, app.Store.FindUser(phone).Balance);
+        // 3000 spent, 30 earned for the ¥30 order
+        Assert.Equal(2030, app.Store.FindUser(phone).Points);
     }
 
     [Theory]
