@@ -11,47 +11,8 @@ namespace Student.Tests;
 
 /// <summary>J22 recharge and J23 pay, opened directly through the navigation service.</summary>
 [Collection("app")]
-public class RechargeTests(AppFixture app) : IDisposable
+public class RechargeTests(AppFixture app)
 {
-    private static int count;
-
-    /// <summary>Launches the app without a saved session and logs in as a new user.</summary>
-    private string LogIn()
-    {
-        var phone = $"1370{Environment.ProcessId % 10000:D4}{Interlocked.Increment(ref count):D3}";
-        app.Store.AddUser(phone, "secret1");
-        ForgetSession();
-        app.Launch();
-        app.WaitFor(() => app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
-        // The app creates its tables without waiting; a login saved before they exist is lost.
-        app.WaitFor(() => SessionTableReady(), "database");
-        app.OnUi(() =>
-        {
-            var vm = ((LoginPage)app.CurrentPage).ViewModel;
-            vm.SwitchLoginTypeCommand.Execute("Password");
-            vm.Account = phone;
-            vm.Password = "secret1";
-            vm.AcceptAgreement = true;
-            vm.LoginCommand.Execute(null);
-            return 0;
-        });
-        app.WaitFor(() => app.CurrentPage is BookListPage, "book list", 30000);
-        return phone;
-    }
-
-    private static bool SessionTableReady()
-    {
-        try { AppService.GetService<IDatabaseService>()!.GetTableDataList<LoginInfo>().GetAwaiter().GetResult(); return true; }
-        catch (SQLite.SQLiteException) { return false; }
-    }
-
-    private void ForgetSession()
-    {
-        if (app.Activity != null) AppService.GetService<IDatabaseService>()!.ClearTable(nameof(LoginInfo)).GetAwaiter().GetResult();
-    }
-
-    public void Dispose() => ForgetSession();
-
     private RechargeViewModel OpenRecharge()
     {
         app.OnUi(() => AppService.GetService<INavigationService>()!.NavigateAsync<RechargeViewModel, bool>());
@@ -86,7 +47,7 @@ public class RechargeTests(AppFixture app) : IDisposable
     [Fact]
     public void J22_RechargeListsGoodsGroupedPricesWithDiscountAndSubmitsToThePayPage()
     {
-        var phone = LogIn();
+        var phone = app.LogIn();
         var vm = OpenRecharge();
         Assert.Equal(new[] { "可用时长", "固定期限" }, app.OnUi(() => vm.GoodsList.Select(g => g.Name).ToArray()));
         app.OnUi(() => { vm.SelectedItem = vm.GoodsList[0][0]; return vm.GetRechargePrice(); });
@@ -104,7 +65,7 @@ public class RechargeTests(AppFixture app) : IDisposable
     [Fact]
     public void J22_SubmitWithoutChosenGoodsIsRefused()
     {
-        LogIn();
+        app.LogIn();
         var vm = OpenRecharge();
         app.OnUi(() => { vm.CompleteCommand.Execute(null); return 0; });
         Answer(WaitDialog("请选择要购买的商品"));
@@ -114,7 +75,7 @@ public class RechargeTests(AppFixture app) : IDisposable
     [Fact]
     public void J23_PaidWithAlipayTheServerConfirmsAndRightsGrow()
     {
-        var phone = LogIn();
+        var phone = app.LogIn();
         var balance = app.Store.FindUser(phone).Balance;
         var pay = SubmitOrder(1);
         PayTask.NextAnswerPaid = true;
@@ -129,7 +90,7 @@ public class RechargeTests(AppFixture app) : IDisposable
     [Fact]
     public void J23_PointsCoveringThePricePayAtOnce()
     {
-        var phone = LogIn();
+        var phone = app.LogIn();
         app.Store.SetPoints(phone, 5000, DateTime.Today.AddDays(100));
         var balance = app.Store.FindUser(phone).Balance;
         var pay = SubmitOrder(1);
@@ -147,7 +108,7 @@ public class RechargeTests(AppFixture app) : IDisposable
     [InlineData(PayType.WeChat)]
     public void J23_UnpaidAnswerShowsTheFailureAndTheOrderStaysUnpaid(PayType type)
     {
-        var phone = LogIn();
+        var phone = app.LogIn();
         var pay = SubmitOrder(1);
         app.OnUi(() => { pay.SelectZhifuTypeCommand.Execute(type); pay.ConfirmCommand.Execute(null); return 0; });
         Answer(WaitDialog("支付失败"));
@@ -159,8 +120,8 @@ public class RechargeTests(AppFixture app) : IDisposable
     [Fact]
     public void J23_PayOnBehalfNeedsAKnownAccount()
     {
-        var phone = LogIn();
-        var friend = phone[..^3] + "999";
+        var phone = app.LogIn();
+        var friend = "139" + phone[3..];
         var pay = SubmitOrder(1);
         app.OnUi(() => { pay.SelectZhifuTypeCommand.Execute(PayType.Behalf); pay.Telephone = "13000000000"; pay.ToPaidForYourCommand.Execute(null); return 0; });
         Answer(WaitDialog("用户不存在"));

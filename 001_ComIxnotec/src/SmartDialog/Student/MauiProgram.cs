@@ -140,6 +140,11 @@ public static class MauiProgram
         RegisterPageAndViewModel<LoginPage, LoginViewModel>(services);
         RegisterPageAndViewModel<BookListPage, BookListViewModel>(services);
         RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
+        RegisterPageAndViewModel<ReadingPage, ReadingViewModel>(services);
+        RegisterPageAndViewModel<BookContentPopup, BookContentViewModel>(services);
+        RegisterPageAndViewModel<MyAccountPage, MyAccountViewModel>(services);
+        RegisterPageAndViewModel<RechargeRecordPage, RechargeRecordViewModel>(services);
+        RegisterPageAndViewModel<SystemOrderListPage, SystemOrderListViewModel>(services);
         RegisterPageAndViewModel<RechargePage, RechargeViewModel>(services);
         RegisterPageAndViewModel<PaySelectionPage, PaySelectionViewModel>(services);
     }
