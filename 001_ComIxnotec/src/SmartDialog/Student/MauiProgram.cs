@@ -151,6 +151,8 @@ public static class MauiProgram
         RegisterPageAndViewModel<ChangePasswordPage, ChangePasswordViewModel>(services);
         RegisterPageAndViewModel<ActivateCardPage, ActivateCardViewModel>(services);
         RegisterPageAndViewModel<CodeScanPage, CodeScanViewModel>(services);
+        RegisterPageAndViewModel<RechargePage, RechargeViewModel>(services);
+        RegisterPageAndViewModel<PaySelectionPage, PaySelectionViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();

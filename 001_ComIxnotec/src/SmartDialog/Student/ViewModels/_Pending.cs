@@ -5,13 +5,6 @@ using Com.Ixnotec.SmartDialog.Student.Models;
 
 namespace Com.Ixnotec.SmartDialog.Student.ViewModels;
 
-public partial class RechargeViewModel : BaseViewModelResult<bool> { public RechargeViewModel(INavigationService n) : base(n) { } }
-
-public partial class PaySelectionViewModel : BaseViewModel<List<UnpaidOderInfo>, bool>
-{
-    public PaySelectionViewModel(INavigationService n) : base(n) { }
-    public override void Prepare(List<UnpaidOderInfo> parameter) { }
-}
 
 public partial class AiDialogViewModel : BaseViewModel<BookInfo>
 {
