@@ -140,6 +140,7 @@ public static class MauiProgram
         RegisterPageAndViewModel<LoginPage, LoginViewModel>(services);
         RegisterPageAndViewModel<BookListPage, BookListViewModel>(services);
         RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
+        RegisterPageAndViewModel<AiDialogPage, AiDialogViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();

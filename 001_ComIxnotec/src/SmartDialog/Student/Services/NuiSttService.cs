@@ -5,6 +5,7 @@ using Android.Runtime;
 using Com.Alibaba.Idst.Nui;
 using static Com.Alibaba.Idst.Nui.Constants;
 using Com.Ixnotec.SmartDialog.Student.Core;
+using WavWriter = Com.Ixnotec.SmartDialog.Student.Utils.WavWriter;
 using Java.IO;
 using Java.Lang;
 using Java.Net;
@@ -28,7 +29,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
 
     private AudioRecord mAudioRecorder;
     private string outputFilePath = null;
-    private OutputStream output_file = null;
+    private WavWriter _wavWriter;
     private NativeNui nui_instance = new NativeNui();
     private JObject config;
 
@@ -60,10 +61,11 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
     {
         if (event1 == NuiEvent.EventAsrResult)
         {
-            output_file?.Close();
+            // The WAV file is closed before the task completes, so the recording is whole.
+            _wavWriter?.Dispose();
+            _wavWriter = null;
             completionSource?.SetResult(new NuiResult { ResultData = asrResult.ResultContent });
             outputFilePath = null;
-            output_file = null;
         }
         else if (event1 == NuiEvent.EventAsrPartialResult)
         {
@@ -71,6 +73,8 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         }
         else if (event1 == NuiEvent.EventAsrError)
         {
+            _wavWriter?.Dispose();
+            _wavWriter = null;
             completionSource?.SetResult(new NuiResult
             {
                 ErrorCode = asrResult.ResultCode,
@@ -79,6 +83,8 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         }
         else if (event1 == NuiEvent.EventMicError)
         {
+            _wavWriter?.Dispose();
+            _wavWriter = null;
             completionSource?.SetResult(new NuiResult
             {
                 ErrorCode = asrResult.ResultCode,
@@ -95,16 +101,14 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         }
 
         var readSize = mAudioRecorder.Read(buffer,0, len);
-        if (output_file != null)
+        // The WAV file (mono 16 kHz 16-bit, like the recorder) opens on the first audio request.
+        if (_wavWriter == null && !string.IsNullOrEmpty(outputFilePath))
         {
-            try
-            {
-                output_file.Write(buffer);
-            }
-            catch (Java.IO.IOException e)
-            {
-                e.PrintStackTrace();
-            }
+            _wavWriter = WavWriter.Create(outputFilePath, 1, (uint)SAMPLE_RATE, 16);
+        }
+        if (readSize > 0)
+        {
+            _wavWriter?.Write(buffer[..readSize]);
         }
 
         return readSize;
@@ -179,6 +183,8 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
     {
         nui_instance.Release();
         mAudioRecorder = null;
+        _wavWriter?.Dispose();
+        _wavWriter = null;
         completionSource = null;
         inited = false;
     }
@@ -212,14 +218,6 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
             {
                 outputFilePath = saveFileName;
                 CreateFilePath(outputFilePath);
-                try
-                {
-                    output_file = new FileOutputStream(outputFilePath);
-                }
-                catch (Java.IO.IOException e)
-                {
-                    e.PrintStackTrace();
-                }
             }
 
             completionSource = new TaskCompletionSource<NuiResult>();

@@ -41,7 +41,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
                 };
                 // The stroke is looked up before the style, so a Stroke setter in
                 // DialogAvatarStyle would take its place.
-                avatar.Stroke = (Brush)ProvideStaticResource("PrimaryWarning", Border.StrokeProperty, nameScope, 144, 96, avatar, grid, cell);
+                avatar.Stroke = (Color)ProvideStaticResource("PrimaryWarning", Border.StrokeProperty, nameScope, 144, 96, avatar, grid, cell);
                 avatar.Style = (Style)ProvideStaticResource("DialogAvatarStyle", VisualElement.StyleProperty, nameScope, 145, 46, avatar, grid, cell);
                 grid.Children.Add(avatar);
 
@@ -93,6 +93,8 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
                 // shown in this order.
                 player.SetValue(ImagesPlayer.ItemsProperty, "voice1.png,voice2.png,voice3.png");
                 voiceButton.SetValue(Border.ContentProperty, player);
+                voiceButton.SetBinding(AnimateContentButton.CommandProperty, new Binding("ViewModel.PlayVoiceCommand", source: root));
+                voiceButton.SetBinding(AnimateContentButton.CommandParameterProperty, new Binding("."));
                 stack.Children.Add(voiceButton);
 
                 var bubble = new RichBorder
@@ -162,7 +164,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
             }
         }
 
-        private sealed partial class bx
+        private sealed partial class bw
         {
             internal object[] parentValues;
             internal AiDialogPage root;

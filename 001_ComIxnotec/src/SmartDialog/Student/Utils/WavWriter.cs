@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Utils
+namespace Com.Ixnotec.SmartDialog.Student.Utils
 {
     /// <summary>
     /// Write pcm to wav file
