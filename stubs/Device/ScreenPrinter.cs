@@ -188,8 +188,9 @@ public sealed class ScreenPrinter
         if (!cache.TryGetValue(key, out var built) || built.Template != template)
         {
             var root = template?.CreateContent() as Element ?? new Label { Text = item.ToString() };
-            root.BindingContext = item;
+            // Parented first, so the item's views find the page's handler context (animations) when bound.
             root.Parent = list;
+            root.BindingContext = item;
             cache[key] = built = (template, root);
             if (index >= 0) Items.AddOrUpdate(root, new ItemInfo(list, item, group, index, root));
         }

@@ -26,8 +26,8 @@ public static class Seed
             Tags =
             {
                 new() { Id = 1, Label = "跟读", UsageType = 1, Prompt = "Read the book sentence by sentence; the student repeats." },
-                new() { Id = 2, Label = "角色A", UsageType = 3, Prompt = "The student plays role A; you play role B." },
-                new() { Id = 3, Label = "角色B", UsageType = 2, Prompt = "The student plays role B; you play role A." },
+                new() { Id = 2, Label = "角色A", UsageType = 2, Prompt = "The student plays role A; you play role B." },
+                new() { Id = 3, Label = "角色B", UsageType = 3, Prompt = "The student plays role B; you play role A." },
                 new() { Id = 4, Label = "指导", UsageType = 1, Prompt = "Explain the book's words simply." },
                 new() { Id = 5, Label = "讨论", UsageType = 1, Prompt = "Talk about the story in easy English." },
             },
