@@ -6,13 +6,22 @@ namespace Com.Ixnotec.SmartDialog.Student.Platforms.Handlers
     /// <summary>
     /// 录音波形: 按 CurrentValue(音量)绘制
     /// </summary>
-    public class SoundWaveViewHandler : ViewHandler<SoundWaveView, object>
+    public class SoundWaveViewHandler : ViewHandler<SoundWaveView, Droid.WaveView>
     {
-        public static readonly IPropertyMapper<SoundWaveView, SoundWaveViewHandler> Mapper = new PropertyMapper<SoundWaveView, SoundWaveViewHandler>(ViewMapper);
+        public static readonly IPropertyMapper<SoundWaveView, SoundWaveViewHandler> Mapper = new PropertyMapper<SoundWaveView, SoundWaveViewHandler>(ViewMapper)
+        {
+            // 音量 → 波形高度
+            [nameof(SoundWaveView.CurrentValue)] = (handler, view) => handler.PlatformView.SetVolume(view.CurrentValue),
+            [nameof(SoundWaveView.IsPlaying)] = (handler, view) =>
+            {
+                handler.PlatformView.Playing = view.IsPlaying;
+                handler.PlatformView.Run();
+            },
+        };
 
         public SoundWaveViewHandler() : base(Mapper) { }
 
-        protected override object CreatePlatformView() => new object();
+        protected override Droid.WaveView CreatePlatformView() => new Droid.WaveView(Platform.AppContext);
     }
 
     /// <summary>

@@ -1,19 +1,14 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Net.Wifi.Aware;
 using Android.OS;
 using Android.Util;
 using Android.Views;
-using AndroidX.Core.View;
-using Com.Ixnotec.Ai.TalkEasy.Utils;
-using Org.W3c.Dom;
-using static System.Net.Mime.MediaTypeNames;
 using Color = Android.Graphics.Color;
 using Paint = Android.Graphics.Paint;
 using Path = Android.Graphics.Path;
 using View = Android.Views.View;
 
-namespace Com.Ixnotec.Ai.TalkEasy.Droid
+namespace Com.Ixnotec.SmartDialog.Student.Droid
 {
     /// <summary>
     /// Draws a centre bar plus LINE_COUNT offset sine curves whose height follows SetVolume. It
