@@ -24,7 +24,7 @@ public class AiDialogTests(AppFixture app) : IDisposable
         Record(vm, Microphone("I like the little seed", 0.4));
         app.WaitFor(() => vm.Messages.Any(m => m.ItemType == DialogItemType.User && m.TextContent == "I like the little seed"), "user line");
         app.WaitFor(() => vm.Messages.Last() is { ItemType: DialogItemType.AI } ai && ai.TextContent.Contains("I like the little seed"), "AI reply");
-        app.WaitFor(() => File.Exists(DeviceScreenFiles.SpeakerFile) && new FileInfo(DeviceScreenFiles.SpeakerFile).Length > before, "reply spoken");
+        app.WaitFor(() => vm.IsReady && File.Exists(DeviceScreenFiles.SpeakerFile) && new FileInfo(DeviceScreenFiles.SpeakerFile).Length > before, "reply spoken");
         var user = app.OnUi(() => vm.Messages.Last(m => m.ItemType == DialogItemType.User));
         Assert.True(File.Exists(user.VoiceFile));
 
@@ -96,6 +96,8 @@ public class AiDialogTests(AppFixture app) : IDisposable
         var user = app.Store.AddUser(phone, "abc12345");
         setUp?.Invoke(user);
         app.Launch();
+        // the app creates its tables without waiting for them; a first login could come first
+        app.OnUi(() => AppService.GetService<IDatabaseService>().InitDb()).Wait();
         app.WaitFor(() => app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
         app.OnUi(() =>
         {
@@ -122,7 +124,7 @@ public class AiDialogTests(AppFixture app) : IDisposable
     private void ChooseTag(AiDialogViewModel vm, string label)
     {
         app.OnUi(() => { vm.SelectChatTypeCommand.Execute(vm.TagList.First(t => t.Label == label)); return 0; });
-        app.WaitFor(() => vm.IsReady && vm.Messages.LastOrDefault()?.ItemType == DialogItemType.AI, "warm-up line");
+        app.WaitFor(() => vm.IsReady && vm.Messages.LastOrDefault() is { ItemType: DialogItemType.AI, IsPlayingVoice: false }, "warm-up line spoken");
     }
 
     /// <summary>Holds the talk button while the microphone plays its file, then lets go.</summary>

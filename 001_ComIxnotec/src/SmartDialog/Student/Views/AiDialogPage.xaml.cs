@@ -95,6 +95,11 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
     private void UpdateEditingState(AiDialogViewModel viewModel)
     {
         grid1.IsVisible = !viewModel.IsEditing;
+        if (viewModel.IsEditing)
+        {
+            //开始编辑后聚焦到编辑器
+            _editor.Focus();
+        }
     }
 
     private void UpdateReadyState(AiDialogViewModel viewModel)
