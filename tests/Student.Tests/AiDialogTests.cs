@@ -18,6 +18,7 @@ public class AiDialogTests(AppFixture app) : IDisposable
         var vm = OpenDialog("13900000101");
         Assert.Contains(vm.TagList, t => t.Label == "角色A");
         ChooseTag(vm, "讨论");
+        app.WaitFor(() => !vm.Messages.Last().IsPlayingVoice, "warm-up line spoken");
 
         var speaker = new FileInfo(DeviceScreenFiles.SpeakerFile);
         var before = speaker.Exists ? speaker.Length : 0;
@@ -124,7 +125,7 @@ public class AiDialogTests(AppFixture app) : IDisposable
     private void ChooseTag(AiDialogViewModel vm, string label)
     {
         app.OnUi(() => { vm.SelectChatTypeCommand.Execute(vm.TagList.First(t => t.Label == label)); return 0; });
-        app.WaitFor(() => vm.IsReady && vm.Messages.LastOrDefault() is { ItemType: DialogItemType.AI, IsPlayingVoice: false }, "warm-up line spoken");
+        app.WaitFor(() => vm.IsReady && vm.Messages.LastOrDefault()?.ItemType == DialogItemType.AI, "warm-up line");
     }
 
     /// <summary>Holds the talk button while the microphone plays its file, then lets go.</summary>
