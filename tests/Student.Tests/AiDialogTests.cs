@@ -10,12 +10,12 @@ namespace Student.Tests;
 
 /// <summary>J10: AI dialogue on a book.</summary>
 [Collection("app")]
-public class AiDialogTests(AppFixture app) : IDisposable
+public class AiDialogTests(AppFixture app)
 {
     [Fact]
     public void SpeakToTheAiAndHearTheReply()
     {
-        var vm = OpenDialog("13900000101");
+        var vm = OpenDialog();
         Assert.Contains(vm.TagList, t => t.Label == "角色A");
         ChooseTag(vm, "讨论");
         app.WaitFor(() => !vm.Messages.Last().IsPlayingVoice, "warm-up line spoken");
@@ -41,7 +41,7 @@ public class AiDialogTests(AppFixture app) : IDisposable
     [Fact]
     public void AnEmptyRecordingShowsTheErrorAndSendsNothing()
     {
-        var vm = OpenDialog("13900000102");
+        var vm = OpenDialog();
         ChooseTag(vm, "讨论");
         var count = app.OnUi(() => vm.Messages.Count);
         Record(vm, Microphone("", 0));
@@ -54,7 +54,7 @@ public class AiDialogTests(AppFixture app) : IDisposable
     [Fact]
     public void AServerRefusalIsShownAndTheLineIsMarked()
     {
-        var vm = OpenDialog("13900000103", user => user.Balance = 0);
+        var vm = OpenDialog(user => user.Balance = 0);
         ChooseTag(vm, "讨论");
         Record(vm, Microphone("Hello there", 0.2));
         var dialog = WaitForDialog();
@@ -66,7 +66,7 @@ public class AiDialogTests(AppFixture app) : IDisposable
     [Fact]
     public void HistoryIsReloadedInPagesAfterReopening()
     {
-        var vm = OpenDialog("13900000104");
+        var vm = OpenDialog();
         var db = AppService.GetService<IDatabaseService>();
         var start = DateTime.Now.AddHours(-1);
         var rows = Enumerable.Range(1, 25).Select(i => new AIChatHistoryItem
@@ -85,32 +85,10 @@ public class AiDialogTests(AppFixture app) : IDisposable
         Assert.Equal("line 1", app.OnUi(() => vm.Messages.First().TextContent));
     }
 
-    public void Dispose()
+    private AiDialogViewModel OpenDialog(Action<Stubs.Server.User> setUp = null)
     {
-        // leave no saved session behind for other tests
-        foreach (var d in DeviceScreen.Dialogs.ToList()) d.Answer(0);
-        app.OnUi(() => AppService.GetService<IDatabaseService>().ClearTable<LoginInfo>()).Wait();
-    }
-
-    private AiDialogViewModel OpenDialog(string phone, Action<Stubs.Server.User> setUp = null)
-    {
-        var user = app.Store.AddUser(phone, "abc12345");
-        setUp?.Invoke(user);
-        app.Launch();
-        // the app creates its tables without waiting for them; a first login could come first
-        app.OnUi(() => AppService.GetService<IDatabaseService>().InitDb()).Wait();
-        app.WaitFor(() => app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
-        app.OnUi(() =>
-        {
-            var login = ((LoginPage)app.CurrentPage).ViewModel;
-            login.SwitchLoginTypeCommand.Execute("Password");
-            login.Account = phone;
-            login.Password = "abc12345";
-            login.AcceptAgreement = true;
-            login.LoginCommand.Execute(null);
-            return 0;
-        });
-        app.WaitFor(() => app.CurrentPage is BookListPage, "book list");
+        var phone = app.LogIn();
+        setUp?.Invoke(app.Store.D.Users.First(u => u.Phone == phone));
         var book = app.Store.D.Books.First(b => b.RoleA.Count > 0);
         return Navigate(new BookInfo { Id = book.Id, Title = book.Title });
     }

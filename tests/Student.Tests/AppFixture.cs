@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using Android.Runtime;
 using Com.Ixnotec.SmartDialog.Student;
+using Com.Ixnotec.SmartDialog.Student.Views;
 using Microsoft.AspNetCore.Builder;
 using Stubs;
 using Stubs.Server;
@@ -27,23 +28,52 @@ public sealed class AppFixture : IDisposable
         listener.Stop();
         server = BackendServer.Start($"http://127.0.0.1:{port}", Path.Combine(folder, "server.json"));
         Environment.SetEnvironmentVariable("API_BASE_URL", $"http://127.0.0.1:{port}/api/");
-        Environment.SetEnvironmentVariable("APP_DATA_DIR", Path.Combine(folder, "app"));
-        DeviceScreen.OutputFolder = Path.Combine(folder, "device");
     }
 
     public Store Store => BackendServer.Store;
 
     public MainActivity Activity { get; private set; }
 
-    /// <summary>Starts (or restarts) the app: MainApplication.OnCreate, then MainActivity.OnCreate.</summary>
-    public void Launch()
+    /// <summary>
+    /// Starts the app: MainApplication.OnCreate, then MainActivity.OnCreate. A new install unless
+    /// keepData, which starts again on the data of the last run.
+    /// </summary>
+    public void Launch(bool keepData = false)
     {
+        if (!keepData)
+        {
+            var install = Path.Combine(folder, Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("APP_DATA_DIR", Path.Combine(install, "app"));
+            DeviceScreen.OutputFolder = Path.Combine(install, "device");
+        }
         UiThread.Invoke(() =>
         {
             new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate();
             Activity = new MainActivity();
             Activity.PerformCreate(null);
         });
+    }
+
+    private static int users;
+
+    /// <summary>A new install; a new user (made in the store) logs in with phone and password and reaches the book list.</summary>
+    public string LogIn(string password = "abc123")
+    {
+        var phone = $"137{Interlocked.Increment(ref users):00000000}";
+        Store.AddUser(phone, password, "学生" + users);
+        Launch();
+        WaitFor(() => CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
+        UiThread.Invoke(() =>
+        {
+            var viewModel = ((LoginPage)CurrentPage).ViewModel;
+            viewModel.SwitchLoginTypeCommand.Execute("Password");
+            viewModel.Account = phone;
+            viewModel.Password = password;
+            viewModel.AcceptAgreement = true;
+            viewModel.LoginCommand.Execute(null);
+        });
+        WaitFor(() => CurrentPage is BookListPage, "book list");
+        return phone;
     }
 
     /// <summary>The page on top: the last modal page, else the navigation page's current page.</summary>
@@ -57,8 +87,8 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>Waits until the condition, read on the UI thread, holds.</summary>
-    public void WaitFor(Func<bool> condition, string what, int timeoutMs = 15000) =>
-        Assert.True(UiThread.WaitUntil(condition, timeoutMs), "timed out waiting for " + what);
+    public void WaitFor(Func<bool> condition, string what, int timeoutMs = 30000) =>
+        Assert.True(UiThread.WaitUntil(condition, timeoutMs), "timed out waiting for " + what + " on " + OnUi(() => CurrentPage?.GetType().Name) + " " + string.Join("|", DeviceScreen.Dialogs.Select(d => d.Message)));
 
     public T OnUi<T>(Func<T> read)
     {

@@ -140,6 +140,17 @@ public static class MauiProgram
         RegisterPageAndViewModel<LoginPage, LoginViewModel>(services);
         RegisterPageAndViewModel<BookListPage, BookListViewModel>(services);
         RegisterPageAndViewModel<CommonWebPage, CommonWebPageViewModel>(services);
+        RegisterPageAndViewModel<ReadingPage, ReadingViewModel>(services);
+        RegisterPageAndViewModel<BookContentPopup, BookContentViewModel>(services);
+        RegisterPageAndViewModel<MyAccountPage, MyAccountViewModel>(services);
+        RegisterPageAndViewModel<RechargeRecordPage, RechargeRecordViewModel>(services);
+        RegisterPageAndViewModel<SystemOrderListPage, SystemOrderListViewModel>(services);
+        RegisterPageAndViewModel<VoiceSettingPopup, VoiceSettingViewModel>(services);
+        RegisterPageAndViewModel<MyPosterPopup, MyPosterViewModel>(services);
+        RegisterPageAndViewModel<AppAboutPage, AppAboutViewModel>(services);
+        RegisterPageAndViewModel<ChangePasswordPage, ChangePasswordViewModel>(services);
+        RegisterPageAndViewModel<ActivateCardPage, ActivateCardViewModel>(services);
+        RegisterPageAndViewModel<CodeScanPage, CodeScanViewModel>(services);
         RegisterPageAndViewModel<AiDialogPage, AiDialogViewModel>(services);
     }
 

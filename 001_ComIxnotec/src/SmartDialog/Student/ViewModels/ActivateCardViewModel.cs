@@ -34,7 +34,7 @@ public partial class ActivateCardViewModel : BaseViewModelResult<bool>
     public ICommand ScanCodeCommand =>scanCodeCommand ??= new AsyncRelayCommand(async () =>
     {
         // Scanning needs the camera; a refused permission ends the command quietly.
-        var hasPermission = await AppService.GetService<IPermissionService>().CheckAndRequestPermission<Permissions.Camera>("需要获取摄像头权限扫描充值卡码", PermissionStatus.Unknown);
+        var hasPermission = await AppService.GetService<IPermissionService>().CheckAndRequestPermission<Permissions.Camera>("需要获取摄像头权限扫描充值卡码", (int)PermissionStatus.Unknown);
         if (!hasPermission) { return; }
         var alert = AppService.GetService<IAlertService>();
         // An empty or null result means no code was read, so the user is pointed to typing the
@@ -83,7 +83,7 @@ public partial class ActivateCardViewModel : BaseViewModelResult<bool>
             var isValied =CommonUtils.CheckCardAndPassword(CardNumber, CardPassword);
             if (!isValied)
             {
-                await AppService.GetService<IAlertService>().DisplayAlertAsync("", "", "确定");
+                await AppService.GetService<IAlertService>().DisplayAlertAsync("", "卡号或密码格式不正确", "确定");
                 return;
             }
 
