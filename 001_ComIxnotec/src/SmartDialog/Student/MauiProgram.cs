@@ -153,6 +153,7 @@ public static class MauiProgram
         RegisterPageAndViewModel<CodeScanPage, CodeScanViewModel>(services);
         RegisterPageAndViewModel<RechargePage, RechargeViewModel>(services);
         RegisterPageAndViewModel<PaySelectionPage, PaySelectionViewModel>(services);
+        RegisterPageAndViewModel<AiDialogPage, AiDialogViewModel>(services);
     }
 
     private static readonly List<Action<INavigationService>> pagePairs = new();
