@@ -40,6 +40,8 @@ public sealed class AppFixture : IDisposable
     /// </summary>
     public void Launch(bool keepData = false)
     {
+        // One phone runs one app: let the last run finish its work before the next starts.
+        UiThread.WaitIdle(500, 5000);
         if (!keepData)
         {
             var install = Path.Combine(folder, Guid.NewGuid().ToString("N"));
