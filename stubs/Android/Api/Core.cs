@@ -125,8 +125,8 @@ namespace Android.Content
         /// <summary>Every intent an activity was started with, oldest first (e.g. the APK install request).</summary>
         public static List<Intent> StartedIntents { get; } = new();
 
-        /// <summary>The app's private data folder on the device.</summary>
-        internal static string DataFolder => Path.Combine(Stubs.DeviceScreen.OutputFolder, "data");
+        /// <summary>The app's private data folder on the device (under the app data folder).</summary>
+        internal static string DataFolder => Path.Combine(Stubs.Essentials.DataFolder ?? Stubs.DeviceScreen.OutputFolder, "android");
 
         public Java.IO.File FilesDir => Java.IO.File.Folder(Path.Combine(DataFolder, "files"));
         public Java.IO.File CacheDir => Java.IO.File.Folder(Path.Combine(DataFolder, "cache"));

@@ -90,8 +90,8 @@ namespace Com.Ixnotec.SmartDialog.Student
             else
             {
                 // This blocks on the database read; the awaits that follow resume on the calling
-                // context.
-                var loginInfo = AppService.GetService<IDatabaseService>().GetTableDataList<LoginInfo>().GetAwaiter().GetResult().FirstOrDefault();
+                // context. The latest login is the saved session.
+                var loginInfo = AppService.GetService<IDatabaseService>().GetTableDataList<LoginInfo>().GetAwaiter().GetResult().OrderByDescending(x => x.LastLoginTime).FirstOrDefault();
                 // A saved row counts only with a positive Id and a non-empty Token; anything else
                 // falls through to the login page.
                 if (loginInfo != null && loginInfo.Id > 0 && !String.IsNullOrEmpty(loginInfo.Token))
