@@ -45,7 +45,7 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
     }
 
     /// <summary>
-    /// View model of a popup; the popup sets RequestClose so the view model can close it.
+    /// View model of a popup; RequestClose, where set, closes its popup.
     /// </summary>
     public interface IPopupViewModel : IViewModel
     {
