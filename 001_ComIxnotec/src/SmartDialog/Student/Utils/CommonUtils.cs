@@ -61,19 +61,5 @@ namespace Com.Ixnotec.SmartDialog.Student.Utils
         }
 
         public static string DecodeBase64(string text) => Encoding.UTF8.GetString(Convert.FromBase64String(text));
-
-        /// <summary>
-        /// 语音模型工作目录
-        /// </summary>
-        public static string GetModelPath(Android.Content.Context context) => Path.Combine(FileSystem.AppDataDirectory, "nui");
-
-        /// <summary>
-        /// 复制语音模型资源到工作目录
-        /// </summary>
-        public static bool CopyAssetsData(Android.Content.Context context)
-        {
-            Directory.CreateDirectory(GetModelPath(context));
-            return true;
-        }
     }
 }
