@@ -13,7 +13,7 @@ namespace Student.Tests;
 
 /// <summary>Account page (J11, J12, J18, J19, J20), recharge records (J24), unpaid orders (J25).</summary>
 [Collection("app")]
-public class AccountTests(AppFixture app) : IDisposable
+public class AccountTests(AppFixture app)
 {
     private const string Pwd = "pass123";
 
@@ -23,7 +23,7 @@ public class AccountTests(AppFixture app) : IDisposable
         app.Store.AddUser("13800001101", Pwd, "小明");
         app.Store.Grant("13800001101", 1, 2, 30);
         app.Store.SetPoints("13800001101", 500, DateTime.Today.AddDays(5));
-        LogIn("13800001101");
+        app.LogIn("13800001101", Pwd);
         var vm = OpenAccount();
         var page = app.OnUi(() => (MyAccountPage)app.CurrentPage);
         Assert.Equal("138****1101", app.OnUi(() => page.FindByName<Label>("label1").Text));
@@ -45,7 +45,7 @@ public class AccountTests(AppFixture app) : IDisposable
     [Fact]
     public void J12_RenameAndChangeAvatar()
     {
-        LogIn("13800001102");
+        app.LogIn("13800001102", Pwd);
         var vm = OpenAccount();
         UiThread.Invoke(() => { vm.UserName = "新名字abc"; vm.ConfirmCommand.Execute(null); });
         app.WaitFor(() => app.Store.FindUser("13800001102").Name == "新名字abc", "renamed");
@@ -69,7 +69,7 @@ public class AccountTests(AppFixture app) : IDisposable
     [Fact]
     public void NameRuleRefusesAOneLetterName()
     {
-        LogIn("13800001103");
+        app.LogIn("13800001103", Pwd);
         var vm = OpenAccount();
         UiThread.Invoke(() => { vm.UserName = "a"; vm.ConfirmCommand.Execute(null); });
         Answer("确定", "用户名只能由2-15个汉字、字母、数字组成");
@@ -79,7 +79,7 @@ public class AccountTests(AppFixture app) : IDisposable
     [Fact]
     public void AFailedUploadSaysSo()
     {
-        LogIn("13800001104");
+        app.LogIn("13800001104", Pwd);
         var vm = OpenAccount();
         var bad = Path.Combine(Path.GetTempPath(), "avatar_test.txt");
         File.WriteAllText(bad, "not an image");
@@ -93,7 +93,7 @@ public class AccountTests(AppFixture app) : IDisposable
     [Fact]
     public void J18_ClearCacheRemovesChatHistoryAndBookCache()
     {
-        LogIn("13800001105");
+        app.LogIn("13800001105", Pwd);
         var vm = OpenAccount();
         var voice = Path.Combine(Path.GetTempPath(), "voice_test.pcm");
         File.WriteAllBytes(voice, new byte[4]);
@@ -114,7 +114,7 @@ public class AccountTests(AppFixture app) : IDisposable
     [Fact]
     public void J19_LogOutShowsLoginAndTheNextStartStaysThere()
     {
-        LogIn("13800001106");
+        app.LogIn("13800001106", Pwd);
         var vm = OpenAccount();
         UiThread.Invoke(() => vm.LogoffCommand.Execute(null));
         Answer("退出");
@@ -134,7 +134,7 @@ public class AccountTests(AppFixture app) : IDisposable
             user.Renewal = new Renewal { State = 1, Start = DateTime.Today, End = DateTime.Today.AddMonths(1) };
             app.Store.Save();
         }
-        LogIn("13800001107");
+        app.LogIn("13800001107", Pwd);
         var vm = OpenAccount();
         app.WaitFor(() => vm.IsRenewalUser, "renewal state");
         UiThread.Invoke(() => vm.OpenRenewalInfoCommand.Execute(null));
@@ -149,7 +149,7 @@ public class AccountTests(AppFixture app) : IDisposable
     {
         app.Store.AddUser("13800001108", Pwd);
         app.Store.Grant("13800001108", 1, 2, 30);
-        LogIn("13800001108");
+        app.LogIn("13800001108", Pwd);
         var records = OpenRecords(OpenAccount());
         Assert.Contains(records, r => r.DisplayPayType == "开卡充值(固定期限)" && r.DisplayDuration == "+30天" && r.DisplayRemainingDuration.StartsWith("到期时间 2"));
         Assert.Contains(records, r => r.DisplayPayType == "系统赠送(可用时长)" && r.DisplayDuration == "+1小时");
@@ -165,7 +165,7 @@ public class AccountTests(AppFixture app) : IDisposable
             app.Store.D.Records.RemoveAll(r => r.UserId == user.Id);
             app.Store.Save();
         }
-        LogIn("13800001109");
+        app.LogIn("13800001109", Pwd);
         Assert.Empty(OpenRecords(OpenAccount()));
         app.WaitFor(() => app.CurrentPage.FindByName<Label>("label1") is { IsVisible: true, Text: "没有充值记录" }, "empty text");
     }
@@ -182,7 +182,7 @@ public class AccountTests(AppFixture app) : IDisposable
             app.Store.NewOrder(other, goods, 2, 0).ForwardTo = me.Id;
             app.Store.Save();
         }
-        LogIn("13800001110");
+        app.LogIn("13800001110", Pwd);
         var account = OpenAccount();
         UiThread.Invoke(() => account.SystemOrderCommand.Execute(null));
         app.WaitFor(() => app.CurrentPage is SystemOrderListPage { ViewModel: { Initialized: true, IsLoading: false } }, "orders page");
@@ -212,29 +212,6 @@ public class AccountTests(AppFixture app) : IDisposable
         UiThread.Invoke(() => vm.CompleteCommand.Execute(null));
         Answer("确定", "请选择要支付的订单");
         Assert.Same(vm, app.OnUi(() => app.CurrentPage.BindingContext));
-    }
-
-    public void Dispose()
-    {
-        // No saved session is left for the next test's start.
-        AppService.GetService<IDatabaseService>().ClearTable(nameof(LoginInfo)).Wait();
-    }
-
-    private void LogIn(string phone)
-    {
-        if (app.Store.FindUser(phone) == null) app.Store.AddUser(phone, Pwd);
-        app.Launch();
-        app.WaitFor(() => app.CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page ready");
-        UiThread.Invoke(() =>
-        {
-            var vm = ((LoginPage)app.CurrentPage).ViewModel;
-            vm.AcceptAgreement = true;
-            vm.SwitchLoginTypeCommand.Execute("Password");
-            vm.Account = phone;
-            vm.Password = Pwd;
-            vm.LoginCommand.Execute(null);
-        });
-        app.WaitFor(() => app.CurrentPage is BookListPage && LoginInfo.Current?.UserInfo?.Id > 0, "logged in");
     }
 
     private MyAccountViewModel OpenAccount()

@@ -58,11 +58,11 @@ public sealed class AppFixture : IDisposable
 
     private static int users;
 
-    /// <summary>A new install; a new user (made in the store) logs in with phone and password and reaches the book list.</summary>
-    public string LogIn(string password = "abc123")
+    /// <summary>A new install; the user (made in the store unless there) logs in with phone and password and reaches the book list.</summary>
+    public string LogIn(string phone = null, string password = "abc123")
     {
-        var phone = $"137{Interlocked.Increment(ref users):00000000}";
-        Store.AddUser(phone, password, "学生" + users);
+        phone ??= $"137{Interlocked.Increment(ref users):00000000}";
+        if (Store.FindUser(phone) == null) Store.AddUser(phone, password);
         Launch();
         WaitFor(() => CurrentPage is LoginPage { ViewModel: { Initialized: true, IsLoading: false } }, "login page");
         UiThread.Invoke(() =>

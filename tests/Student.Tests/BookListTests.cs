@@ -11,7 +11,7 @@ using Xunit;
 namespace Student.Tests;
 
 [Collection("app")]
-public class BookListTests(AppFixture app) : IDisposable
+public class BookListTests(AppFixture app)
 {
     private BookListPage Page => (BookListPage)app.CurrentPage;
 
@@ -123,8 +123,4 @@ public class BookListTests(AppFixture app) : IDisposable
         AutoLoginToBookList();
         Assert.IsType<BookListPage>(app.OnUi(() => ((NavigationPage)app.Activity.MauiWindow.Page).RootPage));
     }
-
-    /// <summary>No saved session is left for the other tests.</summary>
-    public void Dispose() =>
-        AppService.GetService<IDatabaseService>()?.ClearTable<LoginInfo>().GetAwaiter().GetResult();
 }

@@ -17,7 +17,7 @@ public class ScreensTests(AppFixture app)
     private string LogIn(string password = "pass123")
     {
         app.OnUi(() => { DeviceScreen.Dialogs.Clear(); DeviceScreen.Overlays.Clear(); return 0; });
-        return app.LogIn(password);
+        return app.LogIn(password: password);
     }
 
     private void LogInOnPage(string phone, string password)
