@@ -71,7 +71,9 @@ public partial class LoginViewModel : BaseViewModel, IOneKeyAuthResult
         PageType = IsResettingPassword ? "设置新密码" : CurrentLoginType == LoginType.Password ? "密码登录" : "验证码登录";
     }
 
-    public ICommand SwitchLoginTypeCommand => new RelayCommand<string>(type =>
+    private ICommand switchLoginTypeCommand;
+
+    public ICommand SwitchLoginTypeCommand => switchLoginTypeCommand ??= new RelayCommand<string>(type =>
     {
         IsResettingPassword = false;
         CurrentLoginType = Enum.Parse<LoginType>(type);
@@ -80,7 +82,9 @@ public partial class LoginViewModel : BaseViewModel, IOneKeyAuthResult
     /// <summary>
     /// 忘记密码: 密码框中输入新密码, 再用短信验证码确认
     /// </summary>
-    public ICommand ResetPasswordCommand => new AsyncRelayCommand(async () =>
+    private ICommand resetPasswordCommand;
+
+    public ICommand ResetPasswordCommand => resetPasswordCommand ??= new AsyncRelayCommand(async () =>
     {
         if (string.IsNullOrEmpty(Account) || string.IsNullOrEmpty(Password))
         {
@@ -91,13 +95,17 @@ public partial class LoginViewModel : BaseViewModel, IOneKeyAuthResult
         CurrentLoginType = LoginType.VerifyCode;
     });
 
-    public ICommand AgreementCommand => new AsyncRelayCommand<string>(async document =>
+    private ICommand agreementCommand;
+
+    public ICommand AgreementCommand => agreementCommand ??= new AsyncRelayCommand<string>(async document =>
     {
         var page = document == "1" ? (RestApi.Common.UserAgreement, "服务协议") : (RestApi.Common.PrivacyPolicy, "隐私政策");
         await NavigationService.NavigateAsync<CommonWebPageViewModel, (string, string, bool), bool>((page.Item1, page.Item2, false));
     });
 
-    public ICommand SendCodeCommand => new AsyncRelayCommand(async () =>
+    private ICommand sendCodeCommand;
+
+    public ICommand SendCodeCommand => sendCodeCommand ??= new AsyncRelayCommand(async () =>
     {
         if (string.IsNullOrEmpty(Account))
         {
@@ -141,7 +149,9 @@ public partial class LoginViewModel : BaseViewModel, IOneKeyAuthResult
         CanSendCode = true;
     }
 
-    public ICommand LoginCommand => new AsyncRelayCommand(async () =>
+    private ICommand loginCommand;
+
+    public ICommand LoginCommand => loginCommand ??= new AsyncRelayCommand(async () =>
     {
         var usePassword = CurrentLoginType == LoginType.Password;
         var message = string.IsNullOrEmpty(Account) ? "请输入手机号码"
