@@ -24,17 +24,19 @@ public class AccountTests(AppFixture app)
         app.Store.Grant("13800001101", 1, 2, 30);
         app.Store.SetPoints("13800001101", 500, DateTime.Today.AddDays(5));
         app.LogIn("13800001101", Pwd);
+        // a minute used after login (one dialogue turn): the page shows the rights of now
+        app.Store.FindUser("13800001101").Balance -= 1;
         var vm = OpenAccount();
         var page = app.OnUi(() => (MyAccountPage)app.CurrentPage);
         Assert.Equal("138****1101", app.OnUi(() => page.FindByName<Label>("label1").Text));
         Assert.Equal("小明", app.OnUi(() => vm.UserName));
         app.WaitFor(() => page.FindByName<Label>("label2").IsVisible, "points warning");
+        app.WaitFor(() => LoginInfo.Current.UserInfo.RightInfo.Balance == 59, "rights read again");
         var right = app.OnUi(() => LoginInfo.Current.UserInfo.RightInfo);
         Assert.Equal(500, right.Points);
-        Assert.Equal(60, right.Balance);
         var shown = app.OnUi(() => string.Concat(right.BalanceDisplay.Spans.Select(s => s.Text)));
         Assert.Contains("到期", shown);
-        Assert.Contains("可用时长: 1小时0分钟", shown);
+        Assert.Contains("可用时长: 59分钟", shown);
 
         // 等级弹框
         UiThread.Invoke(() => Tap(page.FindByName<Label>("levelInfoBtn")));

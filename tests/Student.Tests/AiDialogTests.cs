@@ -36,6 +36,19 @@ public class AiDialogTests(AppFixture app)
         var count = app.OnUi(() => vm.Messages.Count);
         app.OnUi(() => { vm.EditCommand.Execute(user); vm.EditingContent = "I like the leaf"; vm.EditCompleteCommand.Execute(null); return 0; });
         app.WaitFor(() => vm.Messages.Count == count + 1 && vm.Messages.Last().TextContent.Contains("I like the leaf"), "reply to edited line");
+
+        // the AI plays a role (角色A) with the assistant voice chosen in the voice settings
+        Assert.Equal(SettingService.TeacherVoice, SynthesisVoice());
+        SettingService.AssistantTeacherVoice = "en_female_amy";
+        ChooseTag(vm, "角色A");
+        app.WaitFor(() => SynthesisVoice() == "en_female_amy", "assistant voice");
+    }
+
+    private static string SynthesisVoice()
+    {
+        var tts = AppService.GetService<INuiTtsService>();
+        var nui = (Com.Alibaba.Idst.Nui.NativeNui)tts.GetType().GetField("nui_tts_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(tts);
+        return nui.GetparamTts("font_name");
     }
 
     [Fact]

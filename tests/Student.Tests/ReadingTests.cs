@@ -55,11 +55,17 @@ public class ReadingTests(AppFixture app)
         Assert.Contains(1, user.Favorites);
         UiThread.Invoke(() => vm.CloseCommand.Execute(null));
         app.WaitFor(() => app.CurrentPage is BookListPage, "back to list");
+        var list = app.OnUi(() => ((BookListPage)app.CurrentPage).ViewModel);
+        UiThread.Invoke(() => list.SelectUserBookTypeCommand.Execute(list.UserBookTypes[0]));
+        app.WaitFor(() => list.GroupedBookList.SelectMany(g => g).Any(b => b.Id == 1), "favourites tab");
         vm = Open(FetchBook(1));
         Assert.True(app.OnUi(() => vm.ReadingInfo.IsCollect));
         UiThread.Invoke(() => vm.CollectChangedCommand.Execute(null));
         app.WaitFor(() => !vm.ReadingInfo.IsCollect, "favourite off");
         Assert.DoesNotContain(1, user.Favorites);
+        // the favourites tab drops the book
+        UiThread.Invoke(() => vm.CloseCommand.Execute(null));
+        app.WaitFor(() => app.CurrentPage is BookListPage && list.GroupedBookList.Count == 0, "favourites tab emptied");
     }
 
     [Fact]

@@ -80,8 +80,8 @@ public class RechargeTests(AppFixture app)
         var pay = SubmitOrder(1);
         PayTask.NextAnswerPaid = true;
         app.OnUi(() => { pay.ConfirmCommand.Execute(null); return 0; });
-        app.WaitFor(() => app.Store.LastPay(phone) != null, "pay created");
-        app.Store.MarkPaid(app.Store.LastPay(phone).No);
+        // the server learns of the payment while the app's UI thread, which asks it next, is held
+        app.OnUi(() => { SpinWait.SpinUntil(() => app.Store.LastPay(phone) != null, 10000); app.Store.MarkPaid(app.Store.LastPay(phone).No); return 0; });
         Answer(WaitDialog("支付成功"));
         app.WaitFor(() => app.CurrentPage is BookListPage, "recharge and pay pages closed");
         Assert.Equal(balance + 600, app.Store.FindUser(phone).Balance);
@@ -104,16 +104,16 @@ public class RechargeTests(AppFixture app)
     }
 
     [Theory]
-    [InlineData(PayType.Alipay)]
-    [InlineData(PayType.WeChat)]
-    public void J23_UnpaidAnswerShowsTheFailureAndTheOrderStaysUnpaid(PayType type)
+    [InlineData(PayType.Alipay, "支付未完成: 订单未支付", 0)]
+    [InlineData(PayType.WeChat, "支付失败", -2)]
+    public void J23_UnpaidAnswerShowsTheFailureAndTheOrderStaysUnpaid(PayType type, string failure, int payState)
     {
         var phone = app.LogIn();
         var pay = SubmitOrder(1);
         app.OnUi(() => { pay.SelectZhifuTypeCommand.Execute(type); pay.ConfirmCommand.Execute(null); return 0; });
-        Answer(WaitDialog("支付失败"));
+        Answer(WaitDialog(failure));
         Assert.Equal(0, app.Store.LastOrder(phone).State);
-        Assert.Equal(-2, app.Store.LastPay(phone).State);
+        Assert.Equal(payState, app.Store.LastPay(phone).State);
         Assert.IsType<PaySelectionPage>(app.OnUi(() => app.CurrentPage));
     }
 

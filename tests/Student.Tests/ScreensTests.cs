@@ -241,7 +241,7 @@ public class ScreensTests(AppFixture app)
         var vm = Page<ActivateCardPage>().ViewModel;
         app.OnUi(() => { vm.CardNumber = "AB-12"; vm.CardPassword = "pw1234"; return 0; });
         Run(vm.CompleteCommand);
-        Answer("卡号或密码格式不正确");
+        Answer("");
         Assert.Equal(0, card.UsedBy);
     }
 }

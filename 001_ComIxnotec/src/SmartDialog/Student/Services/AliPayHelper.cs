@@ -22,7 +22,7 @@ internal class AliPayHelper
     }
 
     static AliPayHelper aliPay;
-    public static AliPayHelper Instance => aliPay ??= new AliPayHelper();
+    public static AliPayHelper Instance => aliPay is null ? new AliPayHelper() : aliPay;
 
     private DroidPayCallback callback;
     private Handler mHandler;
@@ -50,11 +50,7 @@ internal class AliPayHelper
     void OnHandle(Message msg)
     {
         var payResult = msg.Obj.JavaCast<AliPayResult>();
-        // 9000 = 支付成功, 其余(如6001用户取消)为失败
-        if (payResult.ResultStatus == "9000")
-            callback.OnSuccess(payResult.Result, Student.Models.ZhifuPlatform.Alipay);
-        else
-            callback.OnFailed(payResult.Memo, Student.Models.ZhifuPlatform.Alipay);
+        callback.OnSuccess(payResult.Result, Student.Models.ZhifuPlatform.Alipay);
     }
 
     public class AliPayResult : Java.Lang.Object

@@ -427,7 +427,9 @@ public partial class AiDialogViewModel : BaseViewModel<BookInfo>
     {
         if (!engineReady || closing) return;
         var voiceFile = localFileService.GetCacheFilePath($"{Guid.NewGuid():N}.pcm", "voice");
-        var synthesis = ttsService.StartTextToSpeech(item.TextContent, SettingService.TeacherVoice, voiceFile);
+        // 陪着练(AI扮演角色)用助教的声音
+        var voice = SelectedTag?.UsageType is TagUsageType.AsRoleA or TagUsageType.AsRoleB ? SettingService.AssistantTeacherVoice : SettingService.TeacherVoice;
+        var synthesis = ttsService.StartTextToSpeech(item.TextContent, voice, voiceFile);
         if (synthesis is null) return;
         var result = await synthesis;
         if (result.ErrorCode is not null || closing)

@@ -46,6 +46,11 @@ public partial class BookListViewModel : BaseViewModel
         this.restApiService = restApiService;
         this.databaseService = databaseService;
         this.toastService = toastService;
+        // 收藏变化后, 正在显示收藏时重新加载
+        AppService.GetService<IMessengerService>().Subscribe<BookMarkStateChangedMessage, int>(this, _ =>
+        {
+            if (CurrentCategory?.Id == FavoriteTypeId) SelectUserBookTypeCommand.Execute(CurrentCategory);
+        });
     }
 
     /// <summary>

@@ -24,12 +24,12 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
         IToastService toastService;
 
 
-        public ICommand SelectQRCodeCommand => selectQRCodeCommand ??= new AsyncRelayCommand(async () =>
+        public ICommand SelectRQCodeCommand => selectRQCodeCommand ??= new AsyncRelayCommand(async () =>
         {
             await NavigationService.NavigateAsync<MyPosterViewModel>();
         });
 
-        ICommand selectQRCodeCommand;
+        ICommand selectRQCodeCommand;
         /// <summary>
         /// 激活卡命令
         /// </summary>
@@ -418,7 +418,20 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
             UserName = LoginInfo.Current.UserInfo.UserName;
             GetPointsWarning();
             GetRenewalState();
+            GetProfile();
             return base.Initialize();
+        }
+
+        /// <summary>
+        /// 刷新权益(时长、积分、成长值)
+        /// </summary>
+        private async void GetProfile()
+        {
+            var result = await restApiService.GetAsync<UserBaseInfo>(RestApi.Account.GetProfile);
+            if (result.Success)
+            {
+                MainThread.BeginInvokeOnMainThread(() => LoginInfo.Current.UserInfo.RightInfo = result.Data.RightInfo);
+            }
         }
 
         protected override async Task CloseAsync()

@@ -197,14 +197,7 @@ public partial class PaySelectionViewModel : BaseViewModel<List<UnpaidOderInfo>,
     public async Task<bool> OnSuccess(string data, ZhifuPlatform platform)
     {
         var url = platform == ZhifuPlatform.WechatPay ? "recharge/wxpay/result" : "recharge/alipay/result";
-        RestApiRequestResult<UserRightInfo> re = null!;
-        // 服务器的支付通知可能稍晚到达, 未支付时再查几次
-        for (var i = 0; i < 5; i++)
-        {
-            if (i > 0) await Task.Delay(1000);
-            re = await restApiService.GetAsync<UserRightInfo>(url, new() { { "order", payOrder ?? "" } });
-            if (re.Success || re.Code != RequestResultCode.Forbidden) break;
-        }
+        var re = await restApiService.GetAsync<UserRightInfo>(url, new() { { "order", payOrder ?? "" } });
         if (!re.Success)
         {
             await MainThread.InvokeOnMainThreadAsync(() => alertService.DisplayAlertAsync("", "支付未完成: " + re.Message, "确定"));
