@@ -232,6 +232,8 @@ namespace Com.Alibaba.Idst.Nui
             if (callback == null) return ErrorNotInitialized;
             StopSynthesis();
             _cancelTts = false;
+            // logcat line, so the Device's console shows which voice speaks
+            Console.WriteLine($"I/NUI: tts font_name={GetparamTts("font_name")} speed_level={GetparamTts("speed_level")}");
             var speed = double.TryParse(GetparamTts("speed_level"), NumberStyles.Float, CultureInfo.InvariantCulture, out var s) && s > 0 ? s : 1.0;
             _synthesis = new Thread(() => RunTts(callback, taskId, text, speed)) { IsBackground = true, Name = "nui-tts" };
             _synthesis.Start();
