@@ -106,6 +106,8 @@ public class ScreensTests(AppFixture app)
     public void J15_AboutShowsTheVersionAndTheUpdateIsDownloaded()
     {
         LogIn();
+        // 服务器的最新版本比已安装的新一版
+        lock (app.Store.Lock) app.Store.D.AppVersion = 2;
         Open(n => n.NavigateAsync<AppAboutViewModel>());
         var page = Page<AppAboutPage>();
         app.WaitFor(() => page.ViewModel.VersionMsg == "检测到新版本" && page.ViewModel.AboutInfos?.Contains("客服电话") == true, "about info");
@@ -118,6 +120,16 @@ public class ScreensTests(AppFixture app)
         var install = Android.Content.Context.StartedIntents.Last();
         Assert.Equal("application/vnd.android.package-archive", install.Type);
         Assert.True(File.Exists(new Uri(install.Data.ToString()).LocalPath));
+
+        // 服务器的最新版本就是已安装的版本 (1)
+        lock (app.Store.Lock) app.Store.D.AppVersion = 1;
+        Run(page.ViewModel.CloseCommand);
+        app.WaitFor(() => app.CurrentPage is not AppAboutPage, "about closed");
+        Open(n => n.NavigateAsync<AppAboutViewModel>());
+        page = Page<AppAboutPage>();
+        app.WaitFor(() => page.ViewModel.VersionMsg == "已是最新版本", "up to date");
+        Run(page.ViewModel.CheckVersionCommand);
+        app.WaitFor(() => DeviceScreen.Toasts.Contains("已是最新版本"), "up to date toast");
     }
 
     [Fact]
@@ -241,7 +253,7 @@ public class ScreensTests(AppFixture app)
         var vm = Page<ActivateCardPage>().ViewModel;
         app.OnUi(() => { vm.CardNumber = "AB-12"; vm.CardPassword = "pw1234"; return 0; });
         Run(vm.CompleteCommand);
-        Answer("");
+        Answer("卡号或密码格式不正确");
         Assert.Equal(0, card.UsedBy);
     }
 }

@@ -4,7 +4,7 @@ using Microsoft.Maui.Dispatching;
 namespace Android.Content
 {
     [Flags]
-    public enum ActivityFlags { ClearTop = 0x4000000, NewTask = 0x10000000 }
+    public enum ActivityFlags { GrantReadUriPermission = 0x1, ClearTop = 0x4000000, NewTask = 0x10000000 }
 
     public class Intent : Java.Lang.Object
     {
@@ -22,6 +22,7 @@ namespace Android.Content
 
         public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
     }
 }
 

@@ -37,10 +37,11 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls {
                 propertyChanged: (obj, oldVal, newVal) => {
                     var player = obj as ImagesPlayer;
                     if ((bool)newVal) {
+                        // Nothing to play until Items is set.
+                        if (player._imageList == null) return;
                         if (player._animation == null) player.InitAnimation();
                         // Each frame lasts 200 ms; 5 frames give a 1000 ms cycle, which repeats
-                        // while IsPlaying stays true. Needs Items to be set first, or _imageList
-                        // is null.
+                        // while IsPlaying stays true.
                         player._animation.Commit(player, "ImagesPlayerAnimation", rate: 200, length: (uint)(200 * player._imageList.Length),
                             repeat: () => player.IsPlaying);
                     }

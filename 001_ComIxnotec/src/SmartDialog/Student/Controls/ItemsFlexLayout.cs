@@ -30,6 +30,8 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls {
         }
 
         private void ReloadChildren() {
+            // A null source clears the list.
+            if (ItemsSource == null) this.Children.Clear();
             if (ItemsSource != null && ItemTemplate != null) {
                 this.BatchBegin();
                 this.Children.Clear();

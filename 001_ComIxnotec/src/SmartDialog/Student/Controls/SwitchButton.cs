@@ -63,7 +63,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls
           BindableProperty.Create(nameof(Text), typeof(string), typeof(SwitchButton), string.Empty, propertyChanged: (obj, oldVal, newVal) =>
           {
               var view = (SwitchButton)obj;
-              view.button.Text = newVal.ToString();
+              view.button.Text = newVal?.ToString();
           });
 
         public static readonly BindableProperty CornerRadiusProperty =
@@ -100,7 +100,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls
             button = new Button
             {
                 BackgroundColor = BlockColor,
-                CornerRadius = CornerRadius > 2 ? CornerRadius : 0,
+                CornerRadius = CornerRadius > 2 ? CornerRadius - 2 : 0,
                 TextColor = OffColor,
                 HorizontalOptions = LayoutOptions.Start,
                 Padding = new Thickness(10, 0),
@@ -197,6 +197,12 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls
             var result = base.ArrangeOverride(bounds);
             // The thumb takes two-thirds of the arranged width, so 90 gives 60.
             button.WidthRequest = result.Width / 3 * 2;
+            // A switch turned on before its first layout had no widths yet: put the thumb on the
+            // right now.
+            if (IsToggled)
+            {
+                button.TranslationX = result.Width - 4.5 - button.WidthRequest;
+            }
             return result;
         }
 
@@ -205,7 +211,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls
         {
             SetColor(OnColor);
             // Resting offset on the right: Width 90 and a 60-wide thumb give 25.5. Both widths
-            // come from layout, so this needs a layout pass first.
+            // come from layout; before the first one ArrangeOverride sets the offset.
             var translateX = Width - 4.5 - button.Width;
             if (IsAnimation)
             {

@@ -110,7 +110,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Models
                     throw new ArgumentNullException(nameof(t));
                 }
 
-                return t.FullName == "System.ValueType" && t.GetGenericTypeDefinition() == typeof(Nullable<>);
+                return !t.IsValueType || Nullable.GetUnderlyingType(t) != null;
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

@@ -119,10 +119,12 @@ namespace Com.Ixnotec.SmartDialog.Student.Models
         private long points = 0;
 
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(BalanceDisplayShort))]
         [NotifyPropertyChangedFor(nameof(BalanceDisplay))]
         private float balance;
 
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(BalanceDisplayShort))]
         [NotifyPropertyChangedFor(nameof(BalanceDisplay))]
         [property: JsonProperty("term_time")]
         private long termTime = 0;

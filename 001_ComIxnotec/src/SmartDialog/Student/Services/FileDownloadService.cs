@@ -59,8 +59,9 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
             {
                 download.DownloadFileCompleted += (s, e) =>
                 {
-                    // Null message means the download finished without error.
-                    downloadCompletedCallback.Invoke(url, e.Error?.Message);
+                    // Null message means the download finished without error; a stopped one
+                    // did not finish.
+                    downloadCompletedCallback.Invoke(url, e.Error?.Message ?? (e.Cancelled ? "下载已取消" : null));
                 };
             }
             // Registered before StartAsync so IsDownloading and StopDownload can find it while it

@@ -370,9 +370,8 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
             var topPage = nav.Navigation.ModalStack.LastOrDefault()
                           ?? nav.Navigation.NavigationStack.LastOrDefault()
                           ?? nav as Page;
-            // The as-cast yields null unless the popup task's runtime type is exactly
-            // Task<TResult?>, so a caller awaiting it may receive a null task.
-            return topPage.ShowPopupAsync(view) as Task<TResult?>;
+            // The popup's task gives an object; a result that is not a TResult gives default.
+            return topPage.ShowPopupAsync(view).ContinueWith(t => t.Result is TResult result ? result : default);
         }
 
         /// <summary>

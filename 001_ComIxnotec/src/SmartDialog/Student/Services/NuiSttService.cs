@@ -75,6 +75,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         {
             _wavWriter?.Dispose();
             _wavWriter = null;
+            outputFilePath = null;
             completionSource?.SetResult(new NuiResult
             {
                 ErrorCode = asrResult.ResultCode,
@@ -85,6 +86,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         {
             _wavWriter?.Dispose();
             _wavWriter = null;
+            outputFilePath = null;
             completionSource?.SetResult(new NuiResult
             {
                 ErrorCode = asrResult.ResultCode,
@@ -174,6 +176,10 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         {
             inited = true;
         }
+        else
+        {
+            return false;
+        }
 
         nui_instance.SetParams(GenParams());
         return true;
@@ -185,6 +191,8 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         mAudioRecorder = null;
         _wavWriter?.Dispose();
         _wavWriter = null;
+        // A recognition still awaited ends with nothing recognised.
+        completionSource?.TrySetResult(new NuiResult { ResultData = "" });
         completionSource = null;
         inited = false;
     }
@@ -224,6 +232,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
             int ret = nui_instance.StartDialog(Com.Alibaba.Idst.Nui.Constants.VadMode.TypeP2t, parameters);
             if (ret > 10000)
             {
+                outputFilePath = null;
                 completionSource?.SetResult(new NuiResult { ErrorCode = ret, ResultData = "start" });
             }
             volumeChanged = volumeChangedCallback;
@@ -233,7 +242,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
 
     public Task<bool> StopSpeechToText()
     {
-        if (inited)
+        if (inited && mAudioRecorder != null)
         {
             return Task.Run(() =>
             {

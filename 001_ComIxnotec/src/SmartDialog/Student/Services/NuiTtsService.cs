@@ -139,6 +139,8 @@ public class NuiTtsService : Java.Lang.Object, INuiTtsService, INativeTtsCallbac
     public void Release()
     {
         nui_tts_instance.Tts_release();
+        // A synthesis still awaited ends without a file.
+        completionSource?.TrySetResult(new NuiResult());
         completionSource = null;
         inited = false;
     }
@@ -160,6 +162,8 @@ public class NuiTtsService : Java.Lang.Object, INuiTtsService, INativeTtsCallbac
             catch (Java.IO.IOException e)
             {
                 e.PrintStackTrace();
+                // Without its file the synthesis would report a path that was never written.
+                return Task.FromResult(new NuiResult { ErrorCode = -1, ResultData = e.Message });
             }
         }
         else

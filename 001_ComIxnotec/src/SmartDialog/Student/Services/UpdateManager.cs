@@ -34,8 +34,12 @@ public class UpdateManager : IUpdateManager
         // 监听下载完成广播
         await WaitForDownloadComplete(downloadManager, downloadId);
 
-        // 安装新版本
-        InstallUpdate(downloadManager.GetUriForDownloadedFile(downloadId));
+        // 安装新版本 (下载失败时没有文件)
+        var apkUri = downloadManager.GetUriForDownloadedFile(downloadId);
+        if (apkUri != null)
+        {
+            InstallUpdate(apkUri);
+        }
     }
 
     private static async Task WaitForDownloadComplete(DownloadManager downloadManager, long downloadId)
@@ -78,6 +82,8 @@ public class UpdateManager : IUpdateManager
         var intent = new Intent(Intent.ActionView);
         intent.SetDataAndType(apkUri, "application/vnd.android.package-archive");
         intent.SetFlags(ActivityFlags.NewTask);
+        // The installer reads the downloaded file through its content URI.
+        intent.AddFlags(ActivityFlags.GrantReadUriPermission);
 
         Platform.AppContext.StartActivity(intent);
     }

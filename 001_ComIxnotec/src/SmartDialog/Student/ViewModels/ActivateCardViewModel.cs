@@ -83,7 +83,7 @@ public partial class ActivateCardViewModel : BaseViewModelResult<bool>
             var isValied =CommonUtils.CheckCardAndPassword(CardNumber, CardPassword);
             if (!isValied)
             {
-                await AppService.GetService<IAlertService>().DisplayAlertAsync("", "", "确定");
+                await AppService.GetService<IAlertService>().DisplayAlertAsync("", "卡号或密码格式不正确", "确定");
                 return;
             }
 

@@ -58,9 +58,8 @@ public partial class AppAboutViewModel : BaseViewModel
         {
             IsLoading = false;
 
-            // The server's version number is compared with the constant 2 rather than with
-            // VersionTracking, so the prompt depends only on that server value.
-            if (result.Data.Version > 2)
+            // The server's version number is compared with the installed build number.
+            if (result.Data.Version > int.Parse(VersionTracking.CurrentBuild))
             {
                 //更新
                 if (await AppService.GetService<IAlertService>().DisplayAlertAsync("", "检测到新版本，现在更新吗？", "更新", "取消"))
@@ -132,7 +131,7 @@ public partial class AppAboutViewModel : BaseViewModel
 
         if (result.Success)
         {
-            if (result.Data.Version > 2)
+            if (result.Data.Version > int.Parse(VersionTracking.CurrentBuild))
             {
                 VersionMsg = "检测到新版本";
             }

@@ -173,8 +173,9 @@ public abstract class BaseViewModelResult<TResult> : BaseViewModel, IViewModelRe
 
     public override void ViewDestroy(bool viewFinishing = true)
     {
-        // IsViewFinishing is set only by ExecuteCloseAsync(TResult) or by a subclass; the
-        // viewFinishing argument is not consulted here.
+        // IsViewFinishing is set by either close (with or without a result) or by a subclass;
+        // the viewFinishing argument is not consulted here, as pages pass true on every
+        // disappearance.
         if (IsViewFinishing)
         {
             // The result is cancelled only while the task is still pending, so that destroying the
@@ -188,6 +189,15 @@ public abstract class BaseViewModelResult<TResult> : BaseViewModel, IViewModelRe
         }
 
         base.ViewDestroy(viewFinishing);
+    }
+
+    /// <summary>
+    /// A close without a result also finishes the view, so the pending result is cancelled.
+    /// </summary>
+    protected override Task<bool> ExecuteCloseAsync()
+    {
+        IsViewFinishing = true;
+        return base.ExecuteCloseAsync();
     }
 
     /// <summary>

@@ -136,7 +136,7 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
                         photo = pickResult?.Files?.FirstOrDefault();
                     }
                     catch (OperationCanceledException) { }
-                    catch (Exception) { }
+                    catch (Exception) { toastService.ShowError("设置头像失败"); }
                 }
                 if (photo != null)
                 {
@@ -149,8 +149,7 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
                     }
                     IsLoading = true;
                     // The copy, upload and delete run off the UI thread so the spinner can show;
-                    // IsLoading is reset only on normal completion, so an exception inside stays
-                    // caught by the outer handler with IsLoading still true.
+                    // an exception inside is caught by the outer handler, which resets IsLoading.
                     await Task.Run(async () =>
                     {
                         // The cache file is named after the picked file, so an older copy with the
@@ -190,6 +189,7 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
             }
             catch (Exception)
             {
+                IsLoading = false;
                 toastService.ShowError("设置头像失败");
             }
         });

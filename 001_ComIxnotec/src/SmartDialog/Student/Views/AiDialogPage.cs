@@ -29,8 +29,8 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
                     WidthRequest = 300d,
                     Margin = new Thickness(0d, 10d, 0d, 10d)
                 };
-                // Row 0 is a fixed 15-unit strip, and row 1 takes the rest. The avatar stays in
-                // row 0 and may extend beyond it, and the content stack sits in row 1.
+                // Row 0 is a fixed 15-unit strip, and row 1 takes the rest. The avatar spans
+                // both rows, and the content stack sits in row 1.
                 grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(15d) });
                 grid.RowDefinitions.Add(new RowDefinition());
 
@@ -43,6 +43,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
                 // DialogAvatarStyle would take its place.
                 avatar.Stroke = (Color)ProvideStaticResource("PrimaryWarning", Border.StrokeProperty, nameScope, 144, 96, avatar, grid, cell);
                 avatar.Style = (Style)ProvideStaticResource("DialogAvatarStyle", VisualElement.StyleProperty, nameScope, 145, 46, avatar, grid, cell);
+                Grid.SetRowSpan(avatar, 2);
                 grid.Children.Add(avatar);
 
                 var stack = new StackLayout

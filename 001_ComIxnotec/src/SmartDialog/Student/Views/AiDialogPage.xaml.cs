@@ -209,8 +209,8 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
             };
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(55) });
-            // The 15-unit first row is filled only by the avatar, which spans no rows, so the
-            // message column starts 15 units lower.
+            // The avatar spans both rows; the message column starts in the second, 15 units
+            // lower.
             grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(15) });
             grid.RowDefinitions.Add(new RowDefinition());
 
@@ -222,6 +222,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
                 Style = FindResourceStyle("DialogAvatarStyle"),
             };
             Grid.SetColumn(avatar, 1);
+            Grid.SetRowSpan(avatar, 2);
             grid.Children.Add(avatar);
 
             var stack = new StackLayout
@@ -358,8 +359,8 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
                 WidthRequest = 300,
                 Margin = new Thickness(0, 10, 0, 10)
             };
-            // The fixed 15-unit first row holds only the avatar's top, so the message stack in row
-            // 1 starts 15 units lower and sits beside the avatar rather than level with its top.
+            // The avatar spans both rows; the message stack in row 1 starts 15 units lower and
+            // sits beside the avatar rather than level with its top.
             rootGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(15) });
             rootGrid.RowDefinitions.Add(new RowDefinition());
 
@@ -370,6 +371,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
                 Stroke = Brush.Green,
                 Style = FindResourceStyle("DialogAvatarStyle")
             };
+            Grid.SetRowSpan(avatar, 2);
             rootGrid.Children.Add(avatar);
 
             // The 55-unit left margin keeps the bubbles clear of the avatar, since both share the
