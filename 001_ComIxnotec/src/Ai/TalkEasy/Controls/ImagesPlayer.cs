@@ -59,6 +59,12 @@ public class ImagesPlayer : Image
         var player = obj as ImagesPlayer;
         if ((bool)newVal)
         {
+            // Nothing to play until Items is set.
+            if (player._imageList == null)
+            {
+                return;
+            }
+
             if (player._animation == null)
             {
                 player.InitAnimation();

@@ -230,7 +230,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Controls
             button = new Button
             {
                 BackgroundColor = BlockColor,
-                CornerRadius = CornerRadius > 2 ? CornerRadius : 0,
+                CornerRadius = CornerRadius > 2 ? CornerRadius - 2 : 0,
                 TextColor = OffColor,
                 HorizontalOptions = LayoutOptions.Start,
                 Padding = new Thickness(10, 0),
@@ -281,6 +281,10 @@ namespace Com.Ixnotec.Ai.TalkEasy.Controls
             // The knob takes two thirds of the arranged width. For example, a width of 90 gives a
             // knob of 60.
             button.WidthRequest = size.Width / 3 * 2;
+            // A switch turned on before its first layout had no widths yet, so the knob is put at
+            // the right end here.
+            if (IsToggled)
+                button.TranslationX = size.Width - 4.5 - button.WidthRequest;
             return size;
         }
 

@@ -101,7 +101,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Models
                 {
                     throw new ArgumentNullException("t");
                 }
-                return t.FullName == "System.ValueType" && t.GetGenericTypeDefinition() == typeof(Nullable<>);
+                return !t.IsValueType || Nullable.GetUnderlyingType(t) != null;
             }
 
             public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer)

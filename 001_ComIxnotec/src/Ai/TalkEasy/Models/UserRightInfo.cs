@@ -17,10 +17,12 @@ namespace Com.Ixnotec.Ai.TalkEasy.Models
         /// </summary>
         [ObservableProperty]
         long points;
+        [NotifyPropertyChangedFor(nameof(BalanceDisplayShort))]
         [NotifyPropertyChangedFor(nameof(BalanceDisplay))]
         [ObservableProperty]
         float balance;
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(BalanceDisplayShort))]
         [NotifyPropertyChangedFor(nameof(BalanceDisplay))]
         [property: JsonProperty("term_time")]
         long termTime;

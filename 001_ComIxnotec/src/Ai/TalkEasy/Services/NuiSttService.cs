@@ -88,6 +88,9 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
             }
             else if (@event == Constants.NuiEvent.EventAsrError)
             {
+                _wavWriter?.Dispose();
+                _wavWriter = null;
+                outputFilePath = null;
                 // Errors complete with the engine's code and an empty ResultData instead of
                 // recognized text.
                 completionSource?.SetResult(new NuiResult { ErrorCode = asrResult.ResultCode, ResultData = "" });
@@ -95,6 +98,9 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
             else if (@event == Constants.NuiEvent.EventMicError)
             {
                 mAudioRecorder.Stop();
+                _wavWriter?.Dispose();
+                _wavWriter = null;
+                outputFilePath = null;
                 completionSource?.SetResult(new NuiResult { ErrorCode = asrResult.ResultCode, ResultData = "" });
             }
         }
@@ -118,7 +124,10 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
                 _wavWriter = Utils.WavWriter.Create(outputFilePath, 1, (uint)SAMPLE_RATE, 16);
             }
 
-            _wavWriter?.Write(buffer);
+            if (size > 0)
+            {
+                _wavWriter?.Write(buffer[..size]);
+            }
              return size;
         }
 
@@ -185,6 +194,10 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
             if (ret == 0)
             {
                 inited = true;
+            }
+            else
+            {
+                return false;
             }
 
             string params_str = GenParams();

@@ -146,6 +146,8 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
         {
             nui_tts_instance?.Tts_release();
             CloseFile();
+            // A synthesis still awaited ends without a file.
+            completionSource?.TrySetResult(new NuiResult());
             completionSource = null;
             inited = false;
         }

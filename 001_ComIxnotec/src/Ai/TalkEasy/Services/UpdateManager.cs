@@ -63,7 +63,7 @@ public class UpdateManager : IUpdateManager
     {
         var installIntent = new Android.Content.Intent(Android.Content.Intent.ActionView);
         installIntent.SetDataAndType(apkUri, "application/vnd.android.package-archive");
-        installIntent.SetFlags(ActivityFlags.NewTask);
+        installIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
         Platform.AppContext.StartActivity(installIntent);
     }
 

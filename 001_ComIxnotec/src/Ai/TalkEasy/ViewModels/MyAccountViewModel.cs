@@ -272,12 +272,13 @@ namespace Com.Ixnotec.Ai.TalkEasy.ViewModels {
 
                     this.IsLoading = true;
                     // The copy and upload run on a thread-pool thread. If it throws, the outer
-                    // catch shows the error toast, but IsLoading stays true.
+                    // catch shows the error toast and clears IsLoading.
                     await Task.Run(copyFileAsync);
 
                     this.IsLoading = false;
                 }
             } catch (Exception) {
+                this.IsLoading = false;
                 toastService.ShowError("设置头像失败");
             }
         }));

@@ -102,7 +102,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
                 // Unsubscribing here keeps later handler changes from setting the elevation again.
                 button.HandlerChanged -= NetworkImage_HandlerChanged;
 
-                if (button.Handler is IButtonHandler buttonHandler)
+                if (button.Handler is IImageButtonHandler buttonHandler)
                 {
                     buttonHandler.PlatformView.Elevation = 18;
                 }
@@ -113,7 +113,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
             base.OnAppearing(); 
             // The returned task is discarded, so OnAppearing does not wait for the button state.
             _ = ManageableExperimentPage.SetButtonStateAsync(this.ExperimentButton);
-            (this.Parent as Shell).FlyoutBehavior = FlyoutBehavior.Locked;
+            Shell.Current.FlyoutBehavior = FlyoutBehavior.Locked;
 
           
         }

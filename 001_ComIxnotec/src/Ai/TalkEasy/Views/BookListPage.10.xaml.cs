@@ -6,7 +6,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Views;
 [NavigationPagePresentation]
 public partial class BookListPage : BasePage<BookListViewModel>
 {
-    private static DataTemplate CreateBookItemTemplate()
+    private DataTemplate CreateBookItemTemplate()
     {
         // The factory runs for each row, so every item gets its own image, label and recognizer.
         return new DataTemplate(() =>
@@ -18,6 +18,8 @@ public partial class BookListPage : BasePage<BookListViewModel>
             title.SetBinding(Label.TextProperty, nameof(BookInfo.Title));
 
             var tap = new TapGestureRecognizer();
+            // The row's context is the book, so the command comes from the page's ViewModel.
+            tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ViewModel.SelectBookCommand", source: this));
             // "." binds the row's whole BookInfo as the parameter, so the picked book itself is
             // handed on.
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");

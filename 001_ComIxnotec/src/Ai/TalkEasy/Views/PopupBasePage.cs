@@ -51,7 +51,12 @@ namespace Com.Ixnotec.Ai.TalkEasy.Views
         public new TViewModel ViewModel
         {
             get => (TViewModel)base.ViewModel;
-            set => base.ViewModel = (IViewModel)value;
+            set
+            {
+                // The hiding property is set first, so typed bindings and OnViewModelSet see it.
+                SetValue(ViewModelProperty, value);
+                base.ViewModel = (IViewModel)value;
+            }
         }
 
         protected override void OnViewModelSet()

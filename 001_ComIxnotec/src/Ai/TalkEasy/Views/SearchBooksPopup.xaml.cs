@@ -78,9 +78,7 @@ public partial class SearchBooksPopup : SfPopup
         {
             bookListViewModel.FilterList.Add(sfChip.Text);
             modified = true;
-            // Returns early so that one event changes the list at most once, even if it carries
-            // both an added and a removed chip.
-            return;
+            // A switch in a single-selection group also carries the removed chip, handled below.
         }
         if (e.RemovedItem is SfChip removedItem)
         {
