@@ -49,13 +49,13 @@ namespace Com.Ixnotec.Ai.TalkEasy.Controls
                                    Color.FromRgb(255, 75, 6),
                                    propertyChanged: (obj, oldVal, newVal) =>
                                    {
-                                       var contol = (SwitchButton)obj;
+                                       var control = (SwitchButton)obj;
                                        // A new colour is shown only if it belongs to the current
                                        // state. Otherwise it waits until the next toggle applies
                                        // it.
-                                       if (contol.IsToggled)
+                                       if (control.IsToggled)
                                        {
-                                           contol.SetColor((Color)newVal);
+                                           control.SetColor((Color)newVal);
                                        }
                                    });
 
@@ -67,10 +67,10 @@ namespace Com.Ixnotec.Ai.TalkEasy.Controls
                                    Colors.Gray,
                                    propertyChanged: (obj, oldVal, newVal) =>
                                    {
-                                       var contol = (SwitchButton)obj;
-                                       if (!contol.IsToggled)
+                                       var control = (SwitchButton)obj;
+                                       if (!control.IsToggled)
                                        {
-                                           contol.SetColor((Color)newVal);
+                                           control.SetColor((Color)newVal);
                                        }
                                    });
 
@@ -82,9 +82,9 @@ namespace Com.Ixnotec.Ai.TalkEasy.Controls
                                    string.Empty,
                                    propertyChanged: (obj, oldVal, newVal) =>
                                    {
-                                       var contol = (SwitchButton)obj;
+                                       var control = (SwitchButton)obj;
                                        // A null Text is passed through as null.
-                                       contol.button.Text = newVal?.ToString();
+                                       control.button.Text = newVal?.ToString();
                                    });
 
         //圆角
@@ -97,13 +97,13 @@ namespace Com.Ixnotec.Ai.TalkEasy.Controls
                                    propertyChanged: (obj, oldVal, newVal) =>
                                    {
                                        var radius = System.Convert.ToInt32(newVal);
-                                       var contol = (SwitchButton)obj;
-                                       contol.backgroundView.CornerRadius = radius;
+                                       var control = (SwitchButton)obj;
+                                       control.backgroundView.CornerRadius = radius;
                                        // The knob sits inside a 2-unit margin, so its radius is 2
                                        // less to follow the track's curve. For example, a radius
                                        // of 5 gives a track of 5 and a knob of 3. Any radius of 2
                                        // or less gives a square knob.
-                                       contol.button.CornerRadius = radius > 2 ? radius - 2 : 0;
+                                       control.button.CornerRadius = radius > 2 ? radius - 2 : 0;
                                    });
 
         //字体大小
@@ -112,14 +112,14 @@ namespace Com.Ixnotec.Ai.TalkEasy.Controls
                                    nameof(FontSize),
                                    typeof(double),
                                    typeof(SwitchButton),
-                                   (double)0,
+                                   0d,
                                    propertyChanged: (obj, oldVal, newVal) =>
                                    {
                                        // The default of 0 never reaches the button, because this
                                        // callback only runs on a change.
                                        var size = System.Convert.ToDouble(newVal);
-                                       var contol = (SwitchButton)obj;
-                                       contol.button.FontSize = size;
+                                       var control = (SwitchButton)obj;
+                                       control.button.FontSize = size;
                                    });
 
         //块颜色

@@ -121,7 +121,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
             // mono 16 kHz 16-bit to match the recorder.
             if (_wavWriter == null && !string.IsNullOrEmpty(outputFilePath))
             {
-                _wavWriter = Utils.WavWriter.Create(outputFilePath, 1, (uint)SAMPLE_RATE, 16);
+                _wavWriter = Utils.WavWriter.Create(outputFilePath, 1, SAMPLE_RATE, 16);
             }
 
             if (size > 0)
@@ -312,10 +312,10 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
                 ret = await Task.Run(() => {
                     //8k音频在一些设备表现不佳，说完后VAD判停无法出结果，此时判断内置录音机如果已经停止就可以认为音频数据已经输送结束
                     //16k没问题
-                    var _rs = mAudioRecorder.RecordingState;
+                    var recordingState = mAudioRecorder.RecordingState;
                     // True needs StopDialog below 10000 and a recorder that has not already
                     // stopped. The final text still arrives through the result event.
-                    return (nui_instance.StopDialog() < 10000 && _rs != Android.Media.RecordState.Stopped);
+                    return (nui_instance.StopDialog() < 10000 && recordingState != Android.Media.RecordState.Stopped);
                 });
             }
 

@@ -39,7 +39,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
             if (data.Length == 0) return;
             if (_wavWriter == null && !string.IsNullOrEmpty(outputFilePath))
             {
-                _wavWriter = Utils.WavWriter.Create(outputFilePath, 1, (uint)16000, 16);
+                _wavWriter = Utils.WavWriter.Create(outputFilePath, 1, 16000, 16);
             }
             _wavWriter?.Write(data);
         }
@@ -75,7 +75,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
             }
         }
 
-        public void OnTtsVolCallback(int p0)
+        public void OnTtsVolCallback(int vol)
         {
         }
 
@@ -191,10 +191,8 @@ namespace Com.Ixnotec.Ai.TalkEasy.Services
             {
                 outputFilePath = null;
             }
-            string type_str = string.Empty;
             /*中文:zhitian_emo  英文:annie*/
-            type_str = voiceName;
-            nui_tts_instance.SetparamTts("font_name", type_str);
+            nui_tts_instance.SetparamTts("font_name", voiceName);
             nui_tts_instance.SetparamTts("speed_level", "1.0");
             // The count comes from the engine's UTF-8 character count, not String.Length. Longer
             // than 300 selects tts_version "1".

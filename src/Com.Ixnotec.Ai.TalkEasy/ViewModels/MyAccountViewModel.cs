@@ -251,12 +251,12 @@ namespace Com.Ixnotec.Ai.TalkEasy.ViewModels {
                         }
 
                         var stream = await photo.OpenReadAsync();
-                        var s2 = File.Create(localpath);
-                        await stream.CopyToAsync(s2);
+                        var fileStream = File.Create(localpath);
+                        await stream.CopyToAsync(fileStream);
                         // Both streams are closed before the upload so that the file is complete
                         // and not locked when it is read.
                         stream.Close();
-                        s2.Close();
+                        fileStream.Close();
 
                         photo.Dispose();
 

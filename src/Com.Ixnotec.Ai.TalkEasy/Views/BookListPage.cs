@@ -2,7 +2,7 @@ using Microsoft.Maui.Controls.Xaml;
 using Com.Ixnotec.Ai.TalkEasy.Controls;
 using Com.Ixnotec.Ai.TalkEasy.Models;
 using Com.Ixnotec.Ai.TalkEasy.Services;
-using Com.Ixnotec.Ai.TalkEasy.Utili;
+using Com.Ixnotec.Ai.TalkEasy.Utils;
 using Com.Ixnotec.Ai.TalkEasy.ViewModels;
 
 namespace Com.Ixnotec.Ai.TalkEasy.Views;

@@ -20,7 +20,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Views
         /// Mutable holder with no constructor, so Level starts at the enum's default value and
         /// IsAll starts false until set.
         /// </summary>
-        private sealed class ci
+        private sealed class LevelFilter
         {
             public BookLevel Level { get; set; }
 

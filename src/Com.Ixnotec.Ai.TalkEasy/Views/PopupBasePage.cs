@@ -55,7 +55,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Views
             {
                 // The hiding property is set first, so typed bindings and OnViewModelSet see it.
                 SetValue(ViewModelProperty, value);
-                base.ViewModel = (IViewModel)value;
+                base.ViewModel = value;
             }
         }
 

@@ -71,22 +71,22 @@ public partial class PaySelectionPage : BasePage<PaySelectionViewModel>
                 foreach (var item in payList)
                 {
                     // Resource lookups throw if a key is missing from this page's Resources.
-                    var _cmBackColor = this.Resources["CMBackColor"];
+                    var backColor = this.Resources["CMBackColor"];
                     if (item is Polymerization polymerization)
                     {
                         if (polymerization.IsOpen)
-                            _cmBackColor = this.Resources["CMBackColor"];
+                            backColor = this.Resources["CMBackColor"];
                         else
-                            _cmBackColor = this.Resources["CMTransparent"];
-                        polymerization.BackColor = _cmBackColor.ToString();
+                            backColor = this.Resources["CMTransparent"];
+                        polymerization.BackColor = backColor.ToString();
                     }
                     else if (item is GoodsItem goodsItem)
                     {
                         if (goodsItem.IsOpen)
-                            _cmBackColor = this.Resources["CMBackColor"];
+                            backColor = this.Resources["CMBackColor"];
                         else
-                            _cmBackColor = this.Resources["CMTransparent"];
-                        goodsItem.BackColor = _cmBackColor.ToString();
+                            backColor = this.Resources["CMTransparent"];
+                        goodsItem.BackColor = backColor.ToString();
                     }
                 }
             });

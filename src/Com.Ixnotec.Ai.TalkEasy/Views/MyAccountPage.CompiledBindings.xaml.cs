@@ -47,7 +47,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Views {
             {
                 var dataRoot = _dataRoot;
                 
-                    _targetRoot.rowDefinition1.Height = (global::Microsoft.Maui.GridLength)(Utils.CommonUtils.SafeTopMargin);
+                    _targetRoot.rowDefinition1.Height = Utils.CommonUtils.SafeTopMargin;
                     // The phone line is always built from null, so it never follows the view model
                     // and no handler tracks it.
                     _targetRoot.label1.Text = Utils.CommonUtils.MaskPhoneNumber(null);
@@ -77,7 +77,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Views {
                 }
                 
                 public void SetPropertyChangedEventHandler0(global::Com.Ixnotec.Ai.TalkEasy.ViewModels.MyAccountViewModel value) {
-                    global::CompiledBindings.MAUI.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref _propertyChangeSource0, (System.ComponentModel.INotifyPropertyChanged)value, OnPropertyChanged0);
+                    global::CompiledBindings.MAUI.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref _propertyChangeSource0, value, OnPropertyChanged0);
                 }
                 
                 private void OnPropertyChanged0(object sender, System.ComponentModel.PropertyChangedEventArgs e)

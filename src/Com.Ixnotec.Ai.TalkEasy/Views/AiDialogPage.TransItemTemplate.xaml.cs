@@ -10,7 +10,7 @@ namespace Com.Ixnotec.Ai.TalkEasy.Views;
 
 public partial class AiDialogPage : BasePage<AiDialogViewModel>
 {
-    private sealed partial class cb
+    private sealed partial class TransItemTemplate
     {
         /// <summary>
         /// Builds one chat reply cell: a fixed-width grid with the avatar on the 15-unit first row
