@@ -13,7 +13,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
 {
     public partial class AiDialogPage : BasePage<AiDialogViewModel>
     {
-        private sealed partial class bw
+        private sealed partial class TransItemTemplate
         {
             internal object LoadDataTemplate()
             {
@@ -165,7 +165,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
             }
         }
 
-        private sealed partial class bw
+        private sealed partial class TransItemTemplate
         {
             internal object[] parentValues;
             internal AiDialogPage root;

@@ -118,7 +118,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
         {
             UserTemplate = CreateUserVoiceMessageTemplate(),
             AiTemplate = CreateAiVoiceMessageTemplate(),
-            TransTemplate = new DataTemplate(new bw { root = this, parentValues = new object[] { this } }.LoadDataTemplate),
+            TransTemplate = new DataTemplate(new TransItemTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate),
             TagLabelTemplate = new DataTemplate(CreateTagLabelCell),
         };
         _listVew.ItemsSource = ChatHistorys;
@@ -174,7 +174,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 // Only the last message is centred; others are just scrolled into view.
-                _listVew.ScrollTo(item, item == (object)ViewModel.Messages.Last() ? ScrollToPosition.Center : ScrollToPosition.MakeVisible, showAnimation);
+                _listVew.ScrollTo(item, item == ViewModel.Messages.Last() ? ScrollToPosition.Center : ScrollToPosition.MakeVisible, showAnimation);
             });
         }
     }
@@ -334,7 +334,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
 
     private void SendButton_OnReleased(object sender, EventArgs e)
     {
-        ViewModel.StoptRecordCommand.Execute(null);
+        ViewModel.StopRecordCommand.Execute(null);
     }
 
     /// <summary>

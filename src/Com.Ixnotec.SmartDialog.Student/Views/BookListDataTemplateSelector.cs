@@ -11,19 +11,19 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
         {
             // Zero is the fallback when the item is neither a BookInfo nor an AIChatRecentItem, so
             // any other item type, including null, always gets DefaultTemplate.
-            int categroyId = 0;
+            int categoryId = 0;
             if (item is BookInfo bookInfo)
             {
-                categroyId = bookInfo.CategoryId;
+                categoryId = bookInfo.CategoryId;
             }
             else if (item is AIChatRecentItem aiChatRecentItem)
             {
-                categroyId = aiChatRecentItem.CategoryId;
+                categoryId = aiChatRecentItem.CategoryId;
             }
 
             // Only category ids 11 and 21 get their own layouts; every other id uses
             // DefaultTemplate.
-            switch (categroyId)
+            switch (categoryId)
             {
                 case 11: //字眼分析
                     return this.ZiYanTemplate;

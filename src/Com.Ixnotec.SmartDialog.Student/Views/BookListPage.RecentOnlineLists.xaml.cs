@@ -56,7 +56,7 @@ public partial class BookListPage : BasePage<BookListViewModel>
                 searchlistView.ItemsSource = ((BookListViewModel)BindingContext).RecentItems;
                 // The filter must be set after ItemsSource, since a new source gives the list a
                 // fresh DataSource.
-                searchlistView.DataSource.Filter = FilterCoutent;
+                searchlistView.DataSource.Filter = FilterContent;
 
                 subjectDataView.ItemsSource = null;
                 subjectDataView.ItemsSource = ((BookListViewModel)BindingContext).OnlineItems;
@@ -72,7 +72,7 @@ public partial class BookListPage : BasePage<BookListViewModel>
             {
                 searchlistView.ItemsSource = null;
                 searchlistView.ItemsSource = ((BookListViewModel)BindingContext).RecentItems;
-                searchlistView.DataSource.Filter = FilterCoutent;
+                searchlistView.DataSource.Filter = FilterContent;
                 searchlistView.RefreshView();
             }
 
@@ -145,21 +145,21 @@ public partial class BookListPage : BasePage<BookListViewModel>
     {
         searchlistView.ItemsSource = null;
         searchlistView.ItemsSource = ((BookListViewModel)(this.BindingContext)).RecentItems;
-        searchlistView.DataSource.Filter = FilterCoutent;
+        searchlistView.DataSource.Filter = FilterContent;
         searchlistView.RefreshView();
 
         // The results panel shows only while the search text is non-empty.
         viewSearchContainer.IsVisible = null != e.Text && e.Text.Length > 0;
     }
 
-    private bool FilterCoutent(object item)
+    private bool FilterContent(object item)
     {
         if (null == item) return false;
 
-        var aiChatRecendInfo = item as AIChatRecentItem;
+        var recentItem = item as AIChatRecentItem;
 
         // Matching is case-sensitive and also fails for items that are not AIChatRecentItem.
-        return null != aiChatRecendInfo && aiChatRecendInfo.Title.Contains(toolbarView.CurrentSearchKey);
+        return null != recentItem && recentItem.Title.Contains(toolbarView.CurrentSearchKey);
     }
 }
 

@@ -25,7 +25,7 @@ public partial class BookListPage : BasePage<BookListViewModel>
         // 模版: 分类、用户书籍类型、分组标题, 书籍封面按分类选择
         BindableLayout.SetItemTemplate(categoryLayout, CreateBookCategoryTemplate());
         BindableLayout.SetItemTemplate(userBookTypeLayout, new DataTemplate(LoadTagImageTemplate));
-        groupListView.GroupHeaderTemplate = new DataTemplate(LoadDataTemplate);
+        groupListView.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
         groupListView.ItemTemplate = new BookListDataTemplateSelector
         {
             DefaultTemplate = new DataTemplate(LoadBookCoverTemplate),
@@ -87,7 +87,7 @@ public partial class BookListPage : BasePage<BookListViewModel>
     /// Xaml标签模版加载事件（标签集合）
     /// </summary>
     /// <returns></returns>
-    public object LoadDataTemplate()
+    public object LoadGroupHeaderTemplate()
     {
         // The style is looked up in Resources, so BookTagLabelStyle must be defined there or the
         // cast fails.

@@ -26,7 +26,7 @@ public partial class MyAccountPage : BasePage<MyAccountViewModel>
         InitializeComponent();
         rowDefinition1.Height = CommonUtils.SafeTopMargin;
         label1.Text = CommonUtils.MaskPhoneNumber(LoginInfo.Current?.UserInfo?.Account);
-        levelPopup.ContentTemplate = new DataTemplate(() => new cw(this).LoadDataTemplate());
+        levelPopup.ContentTemplate = new DataTemplate(() => new LevelInfoTemplate(this).LoadDataTemplate());
         BindingContextChanged += OnPageBindingContextChanged;
         TrackViewModel(BindingContext as MyAccountViewModel);
 
@@ -140,11 +140,11 @@ public partial class MyAccountPage : BasePage<MyAccountViewModel>
         levelPopup.ShowRelativeToView(levelInfoBtn, PopupRelativePosition.AlignBottomLeft);
     }
 
-    private sealed partial class cw
+    private sealed partial class LevelInfoTemplate
     {
         private readonly object[] parentValues;
 
-        public cw(params object[] parentValues)
+        public LevelInfoTemplate(params object[] parentValues)
         {
             this.parentValues = parentValues;
         }

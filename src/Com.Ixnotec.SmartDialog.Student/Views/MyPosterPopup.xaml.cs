@@ -57,8 +57,8 @@ public partial class MyPosterPopup : PopupBasePage<ViewModels.MyPosterViewModel>
             // The snapshot is taken before permission is asked, so a failed capture never prompts
             // the user.
             if (!this.snapshotView.Snapshot(filePath)) throw new Exception("01");
-            var permisionService = AppService.GetService<IPermissionService>();
-            if (!(await permisionService.CheckAndRequestPermission<Microsoft.Maui.ApplicationModel.Permissions.StorageWrite>("需要获取相册存储权限保存海报"))) throw new Exception("获取权限失败");
+            var permissionService = AppService.GetService<IPermissionService>();
+            if (!(await permissionService.CheckAndRequestPermission<Microsoft.Maui.ApplicationModel.Permissions.StorageWrite>("需要获取相册存储权限保存海报"))) throw new Exception("获取权限失败");
             await NativeMedia.MediaGallery.SaveAsync(NativeMedia.MediaFileType.Image, filePath);
             var toast = AppService.GetService<IToastService>();
             toast.ShowNormal("保存至相册成功");

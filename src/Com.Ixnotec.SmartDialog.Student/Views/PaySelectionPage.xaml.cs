@@ -43,7 +43,7 @@ public partial class PaySelectionPage : BasePage<PaySelectionViewModel>
         RadioButton rdbtn = sender as RadioButton;
         // CheckedChanged fires for both the old and the new button and can fire before the
         // ViewModel is bound, so act only on the newly checked one once a ViewModel exists.
-        if ((object)this.ViewModel != null && rdbtn.IsChecked)
+        if (this.ViewModel != null && rdbtn.IsChecked)
         {
             this._confirm.IsVisible = true;
             this._paidForYour.IsVisible = false;
@@ -63,7 +63,7 @@ public partial class PaySelectionPage : BasePage<PaySelectionViewModel>
     private void _wechat_CheckedChanged(object sender, CheckedChangedEventArgs e)
     {
         RadioButton rdbtn = sender as RadioButton;
-        if ((object)this.ViewModel != null && rdbtn.IsChecked)
+        if (this.ViewModel != null && rdbtn.IsChecked)
         {
             this._confirm.IsVisible = true;
             this._paidForYour.IsVisible = false;
@@ -89,7 +89,7 @@ public partial class PaySelectionPage : BasePage<PaySelectionViewModel>
     private void _paidOnYourBehalf_CheckedChanged(object sender, CheckedChangedEventArgs e)
     {
         RadioButton rdbtn = sender as RadioButton;
-        if ((object)this.ViewModel != null && rdbtn.IsChecked)
+        if (this.ViewModel != null && rdbtn.IsChecked)
         {
             this._paidForYour.IsVisible = true;
             this._toPaidForYour.IsVisible = true;
@@ -104,7 +104,7 @@ public partial class PaySelectionPage : BasePage<PaySelectionViewModel>
     {
         // Stays null until an Entry has gained focus; the keyboard is hidden only while it is
         // showing.
-        if ((object)focusedEntry != null
+        if (focusedEntry != null
                 && focusedEntry.IsFocused
                 && focusedEntry.IsSoftKeyboardShowing())
         {
@@ -128,7 +128,7 @@ public partial class PaySelectionPage : BasePage<PaySelectionViewModel>
 
     private void Entry_Unfocused(object sender, FocusEventArgs e)
     {
-        if ((object)focusedEntry != null
+        if (focusedEntry != null
                 && focusedEntry.IsFocused
                 && focusedEntry.IsSoftKeyboardShowing())
         {
@@ -251,39 +251,37 @@ public partial class PaySelectionPage : BasePage<PaySelectionViewModel>
         
         private void Update0_AvailablePoints(Com.Ixnotec.SmartDialog.Student.ViewModels.PaySelectionViewModel value)
         {
-            var val0 = value.AvailablePoints;
                 // Points can be spent only when the balance is positive; zero or negative balances
                 // dim the control to 0.6 opacity.
-                bool val1 = val0 > 0;
-                _targetRoot._points.IsEnabled = val1;
-                _targetRoot._points.Opacity = val1 ? 1d : 0.6d;
+                bool hasPoints = value.AvailablePoints > 0;
+                _targetRoot._points.IsEnabled = hasPoints;
+                _targetRoot._points.Opacity = hasPoints ? 1d : 0.6d;
         }
 
         private void Update0_PriceInfo(Com.Ixnotec.SmartDialog.Student.ViewModels.PaySelectionViewModel value)
         {
-            var val2 = value.PriceInfo;
-                var val3 = val2?.DisRatio;
-                var val4 = val3;
+            var priceInfo = value.PriceInfo;
+                var disRatio = priceInfo?.DisRatio;
                 // Hides the discount rows only when a price info exists with a ratio of exactly 1;
                 // a null PriceInfo or null ratio leaves them visible.
-                bool val5 = !(val4.GetValueOrDefault() == (double)1 && val4.HasValue);
-                _targetRoot.stackLayout1.IsVisible = val5;
+                bool showDiscount = !(disRatio.GetValueOrDefault() == 1d && disRatio.HasValue);
+                _targetRoot.stackLayout1.IsVisible = showDiscount;
                 // A missing ratio is shown as a discount of 0, and a missing price as 0 below, so
                 // the labels are never left stale.
-                _targetRoot.label2.Text = Com.Ixnotec.SmartDialog.Student.Utils.CommonUtils.GetDisplayDiscount(val3.GetValueOrDefault());
-                _targetRoot.stackLayout2.IsVisible = val5;
-                _targetRoot.label3.Text = Com.Ixnotec.SmartDialog.Student.Utils.CommonUtils.GetDisplayPrice(val2?.OriPrice ?? 0d);
-                _targetRoot.label4.Text = Com.Ixnotec.SmartDialog.Student.Utils.CommonUtils.GetDisplayPrice(val2?.DisPrice ?? 0d);
+                _targetRoot.label2.Text = Com.Ixnotec.SmartDialog.Student.Utils.CommonUtils.GetDisplayDiscount(disRatio.GetValueOrDefault());
+                _targetRoot.stackLayout2.IsVisible = showDiscount;
+                _targetRoot.label3.Text = Com.Ixnotec.SmartDialog.Student.Utils.CommonUtils.GetDisplayPrice(priceInfo?.OriPrice ?? 0d);
+                _targetRoot.label4.Text = Com.Ixnotec.SmartDialog.Student.Utils.CommonUtils.GetDisplayPrice(priceInfo?.DisPrice ?? 0d);
         }
 
         private void Update0_SelectedType(Com.Ixnotec.SmartDialog.Student.ViewModels.PaySelectionViewModel value)
         {
-            var val6 = value.SelectedType;
-                _targetRoot._alipay.IsChecked = val6 == Com.Ixnotec.SmartDialog.Student.Models.PayType.Alipay;
-                _targetRoot._wechat.IsChecked = val6 == Com.Ixnotec.SmartDialog.Student.Models.PayType.WeChat;
+            var selectedType = value.SelectedType;
+                _targetRoot._alipay.IsChecked = selectedType == Com.Ixnotec.SmartDialog.Student.Models.PayType.Alipay;
+                _targetRoot._wechat.IsChecked = selectedType == Com.Ixnotec.SmartDialog.Student.Models.PayType.WeChat;
                 // Each radio button is set from the single selected type, so at most one is
                 // checked; an unlisted type clears all three.
-                _targetRoot.radioButton1.IsChecked = val6 == Com.Ixnotec.SmartDialog.Student.Models.PayType.Behalf;
+                _targetRoot.radioButton1.IsChecked = selectedType == Com.Ixnotec.SmartDialog.Student.Models.PayType.Behalf;
         }
 
         private class PaySelectionPage_BindingsTrackings_this

@@ -77,13 +77,13 @@ public partial class ReadingPage : BasePage<ReadingViewModel>
 
 	private void CenterGrid_SizeChanged(object sender, EventArgs e)
 	{
-		var dispaly=DeviceDisplay.Current.MainDisplayInfo;
+		var display=DeviceDisplay.Current.MainDisplayInfo;
 		var topMargin=Microsoft.Maui.Devices.DeviceInfo.Idiom == Microsoft.Maui.Devices.DeviceIdiom.Tablet ? TabletTopLayoutHeight : PhoneTopLayoutHeight;
 		// Sizes the illustration area at 0.382 of the screen height left below the top bar, less
 		// 60 for margins, and never taller than 2/3 of the width. For example, an 800x400 dp phone
 		// gives (800-65)*0.382-60 ≈ 220.8 against 360*2/3 = 240, so it uses 220.8.
-		var height=((dispaly.Height/dispaly.Density-topMargin)*0.382-20-40);
-		var width = dispaly.Width / dispaly.Density - 40;
+		var height=((display.Height/display.Density-topMargin)*0.382-20-40);
+		var width = display.Width / display.Density - 40;
 		var trueHeight = (width / 3.0 * 2 >height) ? height : width / 3.0 * 2;
 		(sender as Grid).HeightRequest = trueHeight;
 	}

@@ -76,11 +76,11 @@ namespace Com.Ixnotec.SmartDialog.Student.Views
             {
                 // Two-level binding: when DetailsInfo is replaced, the label is refreshed and the
                 // subscription moves from the old order to the new one.
-                var value1 = value.DetailsInfo;
-                Update1_OrderPrice (value1);
+                var detailsInfo = value.DetailsInfo;
+                Update1_OrderPrice (detailsInfo);
                 // Called with null when nothing is selected, which only unsubscribes the previous
                 // order.
-                _bindingsTrackings.SetPropertyChangedEventHandler1 (value1);
+                _bindingsTrackings.SetPropertyChangedEventHandler1 (detailsInfo);
             }
 
             void Update1_OrderPrice (Com.Ixnotec.SmartDialog.Student.Models.UnpaidOderInfo value)

@@ -99,15 +99,15 @@ internal class SystemOrderListPage_DataTemplate2 : CompiledBindings.MAUI.IGenera
 			}
 				private void OnPropertyChanged0(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
 				{
-					var b = CompiledBindings.MAUI.CompiledBindingsHelper.TryGetBindings<SystemOrderListPage_DataTemplate2_Bindings_rootElement>(ref _bindingsWeakRef, Cleanup);
-					if (b == null)
+					var bindings = CompiledBindings.MAUI.CompiledBindingsHelper.TryGetBindings<SystemOrderListPage_DataTemplate2_Bindings_rootElement>(ref _bindingsWeakRef, Cleanup);
+					if (bindings == null)
 						return;
 					GoodsItem value = (GoodsItem)sender!;
 					// A null or empty property name means any property may have changed, so the
 					// price is refreshed then too.
 					if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "ItemTotalPrice")
 					{
-					    b.Update0_ItemTotalPrice(value);
+					    bindings.Update0_ItemTotalPrice(value);
 					}
 				}
 			}
