@@ -110,10 +110,10 @@ namespace Com.Ixnotec.SmartDialog.Student
 
             // The usual path here reuses the login page shown by the constructor; it just clears
             // its loading state and initializes it instead of rebuilding it.
-            if (MainPage is NavigationPage page && page.RootPage is LoginPage page1)
+            if (MainPage is NavigationPage navigationPage && navigationPage.RootPage is LoginPage loginPage)
             {
-                page1.SetLoadingState(false);
-                ((IViewModel)page1.ViewModel)?.Initialize();
+                loginPage.SetLoadingState(false);
+                ((IViewModel)loginPage.ViewModel)?.Initialize();
             }
             else
             {

@@ -16,7 +16,7 @@ public class MainActivity : MauiAppCompatActivity
     protected override void OnCreate(Bundle savedInstanceState)
     {
         // https://github.com/xamarin/Xamarin.Forms/issues/7749
-        if ((int)Android.OS.Build.VERSION.SdkInt >= 28)
+        if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.P)
         {
             AppCompatDelegate.DefaultNightMode = AppCompatDelegate.ModeNightNo;
             Delegate.SetLocalNightMode(AppCompatDelegate.ModeNightNo);

@@ -19,8 +19,8 @@ public class MainApplication : MauiApplication
     {
         base.OnCreate();
         // Removing the handler before adding it stops it being attached twice.
-        AndroidEnvironment.UnhandledExceptionRaiser -= StoreLogger;
-        AndroidEnvironment.UnhandledExceptionRaiser += StoreLogger;
+        AndroidEnvironment.UnhandledExceptionRaiser -= ReportUnhandledException;
+        AndroidEnvironment.UnhandledExceptionRaiser += ReportUnhandledException;
     }
 
     protected override MauiApp CreateMauiApp() => MauiProgram.CreateMauiApp();
@@ -30,7 +30,7 @@ public class MainApplication : MauiApplication
     /// Sends the crash report. The post is started but not awaited, so it may not finish if the
     /// process exits first.
     /// </summary>
-    private void StoreLogger(object sender, RaiseThrowableEventArgs e)
+    private void ReportUnhandledException(object sender, RaiseThrowableEventArgs e)
     {
         //添加崩溃日志
         AppService.GetService<IRestApiService>().PostAsync<object>("exceptions/add", new Dictionary<string, string>

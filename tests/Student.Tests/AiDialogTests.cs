@@ -126,7 +126,7 @@ public class AiDialogTests(AppFixture app)
         app.OnUi(() => { vm.RecordCommand.Execute(null); return 0; });
         app.WaitFor(() => vm.IsRecording, "recording");
         Thread.Sleep(TimeSpan.FromSeconds(0.3) + TimeSpan.FromSeconds(new FileInfo(wav).Length / 32000.0));
-        app.OnUi(() => { vm.StoptRecordCommand.Execute(null); return 0; });
+        app.OnUi(() => { vm.StopRecordCommand.Execute(null); return 0; });
     }
 
     private Dialog WaitForDialog()

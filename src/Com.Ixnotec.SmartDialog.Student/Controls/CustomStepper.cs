@@ -156,7 +156,7 @@ public class CustomStepper : Grid
             Command = AddNumCommand
         };
 
-        var editStackLayout = new Grid
+        var editGrid = new Grid
         {
             Padding = 0,
             ColumnSpacing = 1,
@@ -167,10 +167,10 @@ public class CustomStepper : Grid
                 new ColumnDefinition { Width = GridLength.Auto }
             }
         };
-        editStackLayout.Add(reduceButton, 0, 0);
-        editStackLayout.Add(editBox, 1, 0);
-        editStackLayout.Add(addButton, 2, 0);
-        editFrame.Content = editStackLayout;
+        editGrid.Add(reduceButton, 0, 0);
+        editGrid.Add(editBox, 1, 0);
+        editGrid.Add(addButton, 2, 0);
+        editFrame.Content = editGrid;
         // The editor starts hidden. Exactly one of the two frames is visible at a time, and both
         // share the one grid cell.
         editFrame.IsVisible = false;

@@ -18,12 +18,12 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls {
                     }
                     else {
                         // Spaces are stripped from the whole string, file names included.
-                        var string_val = newVal.ToString().Replace(" ", "");
-                        if (string.IsNullOrEmpty(string_val)) {
+                        var itemsText = newVal.ToString().Replace(" ", "");
+                        if (string.IsNullOrEmpty(itemsText)) {
                             player._imageList = null;
                             return;
                         }
-                        player._imageList = string_val.Split(ImageSplitter, StringSplitOptions.RemoveEmptyEntries).Select(x => ImageSource.FromFile(x)).ToArray();
+                        player._imageList = itemsText.Split(ImageSplitter, StringSplitOptions.RemoveEmptyEntries).Select(x => ImageSource.FromFile(x)).ToArray();
                         // Shows the last frame only if no source is set yet, so an existing image
                         // is kept.
                         if (player.Source is null) player.Source = player._imageList.Last();

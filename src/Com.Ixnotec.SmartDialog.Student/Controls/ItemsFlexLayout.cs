@@ -40,9 +40,9 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls {
                     // The selector gets a null container, so templates that depend on the
                     // container can't be told apart.
                     if (template is DataTemplateSelector templateSelector) template = templateSelector.SelectTemplate(item, null);
-                    var visval = template.CreateContent() as VisualElement;
-                    visval.BindingContext = item;
-                    this.Children.Add(visval);
+                    var itemView = template.CreateContent() as VisualElement;
+                    itemView.BindingContext = item;
+                    this.Children.Add(itemView);
                 }
                 // Splits the width evenly with a 4-unit gap; a width of 400 with 4 items gives 96
                 // each. It is skipped before the first layout, when Width is 0.

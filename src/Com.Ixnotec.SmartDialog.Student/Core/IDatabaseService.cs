@@ -17,7 +17,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Core
         //清除表数据并重置自增开始
         Task<int> ClearTable<T>() where T : new();
 
-        Task<int> ClearAutoIncreseLog();
+        Task<int> ClearAutoIncreaseLog();
 
         Task<List<T>> GetTableDataList<T>() where T : new();
 

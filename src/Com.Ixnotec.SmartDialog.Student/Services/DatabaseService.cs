@@ -56,7 +56,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
             return database.DeleteAllAsync<T>();
         }
 
-        public Task<int> ClearAutoIncreseLog()
+        public Task<int> ClearAutoIncreaseLog()
         {
             // Emptying sqlite_sequence resets AUTOINCREMENT counters, so new rows start numbering
             // again from 1.

@@ -31,10 +31,10 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
 
         public void DeleteReadingBookResourceFolder()
         {
-            var f = GetReadingBookResourcePath();
-            if (System.IO.Directory.Exists(f))
+            var folder = GetReadingBookResourcePath();
+            if (System.IO.Directory.Exists(folder))
             {
-                var directory = new System.IO.DirectoryInfo(f);
+                var directory = new System.IO.DirectoryInfo(folder);
                 directory.Delete(true);
             }
         }

@@ -57,9 +57,9 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         }
     }
 
-    public void OnNuiEventCallback(NuiEvent event1, int resultCode, int arg2, KwsResult kwsResult, AsrResult asrResult)
+    public void OnNuiEventCallback(NuiEvent nuiEvent, int resultCode, int arg2, KwsResult kwsResult, AsrResult asrResult)
     {
-        if (event1 == NuiEvent.EventAsrResult)
+        if (nuiEvent == NuiEvent.EventAsrResult)
         {
             // The WAV file is closed before the task completes, so the recording is whole.
             _wavWriter?.Dispose();
@@ -67,11 +67,11 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
             completionSource?.SetResult(new NuiResult { ResultData = asrResult.ResultContent });
             outputFilePath = null;
         }
-        else if (event1 == NuiEvent.EventAsrPartialResult)
+        else if (nuiEvent == NuiEvent.EventAsrPartialResult)
         {
             //这里短句识别，会主动回调，流程为：VAD_START，...PartialResult..，VAD_END,Result。appkey开启了智能分句，不会有PartialResult回调。
         }
-        else if (event1 == NuiEvent.EventAsrError)
+        else if (nuiEvent == NuiEvent.EventAsrError)
         {
             _wavWriter?.Dispose();
             _wavWriter = null;
@@ -82,7 +82,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
                 ResultData = "",
             });
         }
-        else if (event1 == NuiEvent.EventMicError)
+        else if (nuiEvent == NuiEvent.EventMicError)
         {
             _wavWriter?.Dispose();
             _wavWriter = null;
@@ -106,7 +106,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         // The WAV file (mono 16 kHz 16-bit, like the recorder) opens on the first audio request.
         if (_wavWriter == null && !string.IsNullOrEmpty(outputFilePath))
         {
-            _wavWriter = WavWriter.Create(outputFilePath, 1, (uint)SAMPLE_RATE, 16);
+            _wavWriter = WavWriter.Create(outputFilePath, 1, SAMPLE_RATE, 16);
         }
         if (readSize > 0)
         {
@@ -116,7 +116,7 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         return readSize;
     }
 
-    public void OnNuiVprEventCallback(NuiVprEvent event1)
+    public void OnNuiVprEventCallback(NuiVprEvent nuiVprEvent)
     {
     }
 
@@ -150,10 +150,10 @@ public class NuiSttService : Java.Lang.Object, INuiSttService, INativeNuiCallbac
         string str = "";
         try
         {
-            var params1 = new JSONObject();
-            params1.Put("nls_config", new JSONObject(config["nls_config"].ToString(Formatting.None)));
-            params1.Put("service_type", 0);
-            str = params1.ToString();
+            var parameters = new JSONObject();
+            parameters.Put("nls_config", new JSONObject(config["nls_config"].ToString(Formatting.None)));
+            parameters.Put("service_type", 0);
+            str = parameters.ToString();
         }
         catch (JSONException e1)
         {

@@ -39,26 +39,26 @@ public class NuiTtsService : Java.Lang.Object, INuiTtsService, INativeTtsCallbac
         }
     }
 
-    public void OnTtsEventCallback(NativeTtsCallbackTtsEvent event1, string task_id, int ret_code)
+    public void OnTtsEventCallback(NativeTtsCallbackTtsEvent @event, string task_id, int ret_code)
     {
         //合成线程内回调 注意这里的处理不要阻塞
-        if (event1 == NativeTtsCallbackTtsEvent.TtsEventStart)
+        if (@event == NativeTtsCallbackTtsEvent.TtsEventStart)
         {
         }
-        else if (event1 == NativeTtsCallbackTtsEvent.TtsEventEnd)
+        else if (@event == NativeTtsCallbackTtsEvent.TtsEventEnd)
         {
             CloseFile();
             completionSource?.SetResult(new NuiResult { ResultData = outputFilePath });
         }
-        else if (event1 == NativeTtsCallbackTtsEvent.TtsEventPause)
+        else if (@event == NativeTtsCallbackTtsEvent.TtsEventPause)
         {
             //SDK没有实现暂停功能
         }
-        else if (event1 == NativeTtsCallbackTtsEvent.TtsEventResume)
+        else if (@event == NativeTtsCallbackTtsEvent.TtsEventResume)
         {
             //SDK没有实现暂停功能
         }
-        else if (event1 == NativeTtsCallbackTtsEvent.TtsEventError)
+        else if (@event == NativeTtsCallbackTtsEvent.TtsEventError)
         {
             CloseFile();
 
@@ -67,7 +67,7 @@ public class NuiTtsService : Java.Lang.Object, INuiTtsService, INativeTtsCallbac
         }
     }
 
-    public void OnTtsVolCallback(int p0)
+    public void OnTtsVolCallback(int vol)
     {
     }
 
@@ -171,9 +171,8 @@ public class NuiTtsService : Java.Lang.Object, INuiTtsService, INativeTtsCallbac
             outputFilePath = null;
         }
 
-        var name = string.Empty;
-        name = voiceName; //音色参数 必填 开通的发音人列表中获得
-        nui_tts_instance.SetparamTts("font_name", name);
+        //音色参数 必填 开通的发音人列表中获得
+        nui_tts_instance.SetparamTts("font_name", voiceName);
 
         var speed = SettingService.VoiceSpeed == 0.75 ? 0.65 : SettingService.VoiceSpeed;
         // 0.65作为最慢语速 基于底层模型限制无法实现更低的语速

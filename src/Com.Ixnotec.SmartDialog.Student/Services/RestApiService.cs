@@ -76,7 +76,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Services
             {
                 var response = await client.ExecuteAsync(request, cancellation).ConfigureAwait(false);
                 if (string.IsNullOrEmpty(response.Content))
-                    return new RestApiRequestResult<T> { Code = (RequestResultCode)(int)response.StatusCode, Message = response.ErrorMessage ?? "服务器无响应" };
+                    return new RestApiRequestResult<T> { Code = (RequestResultCode)response.StatusCode, Message = response.ErrorMessage ?? "服务器无响应" };
                 return JsonConvert.DeserializeObject<RestApiRequestResult<T>>(response.Content);
             }
             catch (Exception e) when (e is not OperationCanceledException)

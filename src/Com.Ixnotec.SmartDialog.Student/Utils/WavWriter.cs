@@ -79,9 +79,9 @@ namespace Com.Ixnotec.SmartDialog.Student.Utils
             try
             {
                 Marshal.StructureToPtr(obj!, structPtr, false);
-                byte[] byts = new byte[size];
-                Marshal.Copy(structPtr, byts, 0, size);
-                return byts;
+                byte[] bytes = new byte[size];
+                Marshal.Copy(structPtr, bytes, 0, size);
+                return bytes;
             }
             catch (Exception ex)
             {

@@ -80,8 +80,8 @@ public partial class ActivateCardViewModel : BaseViewModelResult<bool>
         // judged there.
         if(this.CardNumber!=null&&this.CardPassword!=null) 
         {
-            var isValied =CommonUtils.CheckCardAndPassword(CardNumber, CardPassword);
-            if (!isValied)
+            var isValid =CommonUtils.CheckCardAndPassword(CardNumber, CardPassword);
+            if (!isValid)
             {
                 await AppService.GetService<IAlertService>().DisplayAlertAsync("", "卡号或密码格式不正确", "确定");
                 return;

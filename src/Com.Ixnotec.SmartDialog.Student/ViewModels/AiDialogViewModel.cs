@@ -122,8 +122,8 @@ public partial class AiDialogViewModel : BaseViewModel<BookInfo>
     public ICommand RecordCommand => recordCommand ??= new AsyncRelayCommand(RecordAsync);
     ICommand recordCommand;
 
-    public ICommand StoptRecordCommand => stoptRecordCommand ??= new AsyncRelayCommand(StopRecordAsync);
-    ICommand stoptRecordCommand;
+    public ICommand StopRecordCommand => stopRecordCommand ??= new AsyncRelayCommand(StopRecordAsync);
+    ICommand stopRecordCommand;
 
     public ICommand PlayVoiceCommand => playVoiceCommand ??= new AsyncRelayCommand<AIChatHistoryItem>(PlayVoiceAsync);
     ICommand playVoiceCommand;
@@ -271,7 +271,7 @@ public partial class AiDialogViewModel : BaseViewModel<BookInfo>
         {
             // 超过最长录音时间自动停止
             if (++recordingSeconds >= Constants.RECORDING_MAX_TIME && IsRecording)
-                StoptRecordCommand.Execute(null);
+                StopRecordCommand.Execute(null);
         });
         recordingTimer.Start();
 

@@ -42,10 +42,10 @@ public partial class AppAboutViewModel : BaseViewModel
 
     public ICommand CheckVersionCommand
     {
-        get { return checkVersionCommand ??= new AsyncRelayCommand(async () => { await CheckVesion(); }); }
+        get { return checkVersionCommand ??= new AsyncRelayCommand(async () => { await CheckVersion(); }); }
     }
 
-    private async Task CheckVesion()
+    private async Task CheckVersion()
     {
         // Stops a second tap from sending a parallel request while a check is already running.
         if (IsLoading) return;
@@ -86,7 +86,7 @@ public partial class AppAboutViewModel : BaseViewModel
         {
             return agreementCommand ??= new AsyncRelayCommand(async () =>
             {
-                await NavigationService.NavigateAsync<CommonWebPageViewModel, (string url, string title, bool needSoundPassport), bool>(
+                await NavigationService.NavigateAsync<CommonWebPageViewModel, (string url, string title, bool immBack), bool>(
                     (Services.RestApi.Common.UserAgreement, "用户协议", false));
             });
         }
@@ -98,7 +98,7 @@ public partial class AppAboutViewModel : BaseViewModel
         {
             return privacyPolicyCommand ??= new AsyncRelayCommand(async () =>
             {
-                await NavigationService.NavigateAsync<CommonWebPageViewModel, (string url, string title, bool needSoundPassport), bool>
+                await NavigationService.NavigateAsync<CommonWebPageViewModel, (string url, string title, bool immBack), bool>
                     ((Services.RestApi.Common.PrivacyPolicy, "隐私政策", false));
             });
         }

@@ -24,5 +24,5 @@ public partial class CodeScanViewModel : BaseViewModel<string, string>
     /// </summary>
     public Task<bool> CompleteAsync(string code) => ExecuteCloseAsync(code);
 
-    protected override Task CloseAsync() => ExecuteCloseAsync((string)null!);
+    protected override Task CloseAsync() => ExecuteCloseAsync(null!);
 }

@@ -24,12 +24,12 @@ namespace Com.Ixnotec.SmartDialog.Student.ViewModels
         IToastService toastService;
 
 
-        public ICommand SelectRQCodeCommand => selectRQCodeCommand ??= new AsyncRelayCommand(async () =>
+        public ICommand SelectQRCodeCommand => selectQRCodeCommand ??= new AsyncRelayCommand(async () =>
         {
             await NavigationService.NavigateAsync<MyPosterViewModel>();
         });
 
-        ICommand selectRQCodeCommand;
+        ICommand selectQRCodeCommand;
         /// <summary>
         /// 激活卡命令
         /// </summary>

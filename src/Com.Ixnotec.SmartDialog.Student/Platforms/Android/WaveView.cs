@@ -45,20 +45,20 @@ namespace Com.Ixnotec.SmartDialog.Student.Droid
 
         public WaveView(Context context) : base(context)
         {
-            InitAtts();
+            InitPaths();
         }
 
         public WaveView(Context context, IAttributeSet? attrs) : base(context, attrs)
         {
-            InitAtts();
+            InitPaths();
         }
 
         public WaveView(Context context, IAttributeSet? attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
-            InitAtts();
+            InitPaths();
         }
 
-        private void InitAtts()
+        private void InitPaths()
         {
             paths = new List<Path>(LINE_COUNT);
             for (int i = 0; i < LINE_COUNT; i++)
