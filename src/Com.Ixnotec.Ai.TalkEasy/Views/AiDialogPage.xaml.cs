@@ -111,7 +111,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 // Only the last message is centred; others are just scrolled into view.
-                _listVew.ScrollTo(item, item == (object)ViewModel.Messages.Last() ? ScrollToPosition.Center : ScrollToPosition.MakeVisible, showAnimation);
+                _listView.ScrollTo(item, item == (object)ViewModel.Messages.Last() ? ScrollToPosition.Center : ScrollToPosition.MakeVisible, showAnimation);
             });
         }
     }

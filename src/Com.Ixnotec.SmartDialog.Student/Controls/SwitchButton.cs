@@ -70,11 +70,11 @@ namespace Com.Ixnotec.SmartDialog.Student.Controls
            BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(SwitchButton), 5, propertyChanged: (obj, oldVal, newVal) =>
            {
                var view = (SwitchButton)obj;
-               var cornerRaduis = Convert.ToInt32(newVal);
-               view.backgroundView.CornerRadius = cornerRaduis;
+               var cornerRadius = Convert.ToInt32(newVal);
+               view.backgroundView.CornerRadius = cornerRadius;
                // The thumb sits inside a 2-unit margin, so its radius is 2 smaller: 10 gives 8,
                // and 2 or less gives 0.
-               view.button.CornerRadius = cornerRaduis > 2 ? cornerRaduis - 2 : 0;
+               view.button.CornerRadius = cornerRadius > 2 ? cornerRadius - 2 : 0;
            });
 
         public static readonly BindableProperty FontSizeProperty =

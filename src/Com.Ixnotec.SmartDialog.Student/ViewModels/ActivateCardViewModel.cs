@@ -34,7 +34,7 @@ public partial class ActivateCardViewModel : BaseViewModelResult<bool>
     public ICommand ScanCodeCommand =>scanCodeCommand ??= new AsyncRelayCommand(async () =>
     {
         // Scanning needs the camera; a refused permission ends the command quietly.
-        var hasPermission = await AppService.GetService<IPermissionService>().CheckAndRequestPermission<Permissions.Camera>("需要获取摄像头权限扫描充值卡码", (int)PermissionStatus.Unknown);
+        var hasPermission = await AppService.GetService<IPermissionService>().CheckAndRequestPermission<Permissions.Camera>("需要获取摄像头权限扫描充值卡码", 0);
         if (!hasPermission) { return; }
         var alert = AppService.GetService<IAlertService>();
         // An empty or null result means no code was read, so the user is pointed to typing the

@@ -114,14 +114,14 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
 	{
 		InitializeComponent();
         // 对话列表: 用户、AI、自动翻译、标签四种模板
-        _listVew.ItemTemplate = new DialogItemTemplateSelector
+        _listView.ItemTemplate = new DialogItemTemplateSelector
         {
             UserTemplate = CreateUserVoiceMessageTemplate(),
             AiTemplate = CreateAiVoiceMessageTemplate(),
             TransTemplate = new DataTemplate(new TransItemTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate),
             TagLabelTemplate = new DataTemplate(CreateTagLabelCell),
         };
-        _listVew.ItemsSource = ChatHistorys;
+        _listView.ItemsSource = ChatHistorys;
         BindableLayout.SetItemTemplate(tagContainer, new DataTemplate(CreateChatTypeView));
 	}
 
@@ -174,7 +174,7 @@ public partial class AiDialogPage : BasePage<AiDialogViewModel>
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 // Only the last message is centred; others are just scrolled into view.
-                _listVew.ScrollTo(item, item == ViewModel.Messages.Last() ? ScrollToPosition.Center : ScrollToPosition.MakeVisible, showAnimation);
+                _listView.ScrollTo(item, item == ViewModel.Messages.Last() ? ScrollToPosition.Center : ScrollToPosition.MakeVisible, showAnimation);
             });
         }
     }

@@ -21,7 +21,7 @@ namespace Com.Ixnotec.SmartDialog.Student.Droid
         private Color voiceLineColor = new Color(255, 52, 0);
         private float middleLineHeight = 4;
         private Paint? paint = null;
-        private Paint? paintVoicLine = null;
+        private Paint? paintVoiceLine = null;
 
         private int sensibility = 4;
         private float maxVolume = 100;
@@ -100,13 +100,13 @@ namespace Com.Ixnotec.SmartDialog.Student.Droid
         private void DrawVoiceLine(Canvas canvas)
         {
             LineChange();
-            if (paintVoicLine == null)
+            if (paintVoiceLine == null)
             {
-                paintVoicLine = new Paint();
-                paintVoicLine.Color = voiceLineColor;
-                paintVoicLine.AntiAlias = true;
-                paintVoicLine.SetStyle(Paint.Style.Stroke);
-                paintVoicLine.StrokeWidth = 2; // 可以根据实际需求调整
+                paintVoiceLine = new Paint();
+                paintVoiceLine.Color = voiceLineColor;
+                paintVoiceLine.AntiAlias = true;
+                paintVoiceLine.SetStyle(Paint.Style.Stroke);
+                paintVoiceLine.StrokeWidth = 2; // 可以根据实际需求调整
             }
             canvas.Save();
             int middle = Height / 2;
@@ -140,17 +140,17 @@ namespace Com.Ixnotec.SmartDialog.Student.Droid
             {
                 if (i == paths.Count - 1)
                 {
-                    paintVoicLine.Alpha = 255;
+                    paintVoiceLine.Alpha = 255;
                 }
                 else
                 {
                     // For 12 paths the alpha runs 0, 10, … 108, so path 0 is skipped below; the
                     // last path is drawn opaque.
-                    paintVoicLine.Alpha = (i * 130 / paths.Count);
+                    paintVoiceLine.Alpha = (i * 130 / paths.Count);
                 }
-                if (paintVoicLine.Alpha > 0)
+                if (paintVoiceLine.Alpha > 0)
                 {
-                    canvas.DrawPath(paths[i], paintVoicLine);
+                    canvas.DrawPath(paths[i], paintVoiceLine);
                 }
             }
             canvas.Restore();
